@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class LoadSceneOnTriggerEnter : MonoBehaviour
+{
+    public int scene;
+    private void OnTriggerEnter(Collider other)
+    {
+        SceneManager.LoadScene(scene);
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class ShipPrefab : MonoBehaviour
+{
+    private AirshipGroup airshipGroup;
+
+    private void Start()
+    {
+        airshipGroup = gameObject.AddComponent<AirshipGroup>();
+
+        for (int i = 0; i < airshipGroup.transform.childCount; i++)
+        {
+            if (airshipGroup.transform.GetChild(i).TryGetComponent<IAirshipPart>(out var part))
+            {
+                airshipGroup.AddPart(part);
+                part.AirshipGroup = airshipGroup;
+            }
+        }
+    }
+}
