@@ -218,7 +218,7 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
     /// </summary>
     public virtual bool Place()
     {
-        if (playerInteract.RaycastFromCamera(out var hit))
+        if (playerInteract.RaycastFromCamera(out RaycastHit hit))
         {
             Vector3 targetPosition;
             Vector3 targetPositionInAirship;
@@ -576,7 +576,7 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
 
     private void RaycastForAirshipPart()
     {
-        if (playerInteract.RaycastFromCamera(out var hit))
+        if (playerInteract.RaycastFromCamera(out RaycastHit hit))
         {
             targetedObject = hit.collider.transform;
             targetedObjectHit = hit;

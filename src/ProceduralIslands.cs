@@ -66,6 +66,7 @@ public class ProceduralIslands : MonoBehaviour
     public static List<GameObject> cleanupList = new();
     private void Start()
     {
+        chunks.Clear();
         proceduralRocks = GetComponent<ProceduralRocks>();
         rockFieldGenerator = GetComponent<RockFieldGenerator>();
         prevPlayerPosition = new Vector3[players.Length];
@@ -94,7 +95,7 @@ public class ProceduralIslands : MonoBehaviour
                 // check if chunk has already been generated
                 if (chunks.ContainsKey(coordinate))
                 {
-                    chunks[coordinate].Load();
+                    chunks[coordinate]?.Load();
                 }
                 // chunk has not been generated, generate it
                 else

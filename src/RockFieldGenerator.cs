@@ -30,7 +30,7 @@ public class RockFieldGenerator : MonoBehaviour
         {
             for(int i = rocks.Count - 1; i >= 0; i--)
             {
-                Vector3 position = rocks[i].transform.localPosition;
+                Vector3 position = gameObject.transform.localPosition + rocks[i].transform.localPosition;
                 if(position.x < coordinate.x * ProceduralIslands.chunkSize ||
                     position.x > coordinate.x * ProceduralIslands.chunkSize + ProceduralIslands.chunkSize ||
                    position.z < coordinate.y * ProceduralIslands.chunkSize ||

@@ -1,0 +1,6 @@
+public interface IChunkObject
+{
+    void SetActive(bool active);
+    void Load();
+    void Unload();
+}

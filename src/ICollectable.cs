@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface ICollectable
+{
+    void Collect(Transform player, PlayerInteract playerInteract);
+    bool Place();
+}

@@ -1,0 +1,4 @@
+public interface IElectrical
+{
+	bool PoweredParent { get; set; }
+}

@@ -1,0 +1,5 @@
+public interface IInspectable
+{
+	void BeginInteract(PlayerInteract playerInteract);
+	void EndInteract(PlayerInteract playerInteract);
+}
