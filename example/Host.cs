@@ -14,11 +14,13 @@ public static class Host
 {
     static readonly HashSet<string> changed = new();
 
-    public static void Start(int scene = 0)
+    public static void Start(int scene = 0, int seed = 1)
     {
         CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         EngineHost.Reset();
         EngineHost.SceneBuilder = Scene.Build;
+        // one world for every run (Unity seeds at random), so a typed session plays the same way again
+        UnityEngine.Random.InitState(seed);
         Scene.Build(scene);
         Step();
     }
@@ -163,23 +165,28 @@ public static class Host
             if (!camera || !look) break;
             var collider = go.GetComponent<Collider>() ?? go.GetComponentInChildren<Collider>();
             var target = collider ? collider.bounds.center : go.transform.position;
-            Vector3 to = (target - camera.transform.position).normalized, forward = camera.transform.forward;
-            float yaw = Mathf.DeltaAngle(Yaw(forward), Yaw(to)), pitch = Mathf.DeltaAngle(Pitch(forward), Pitch(to));
+            // measured from the angles PlayerLook turns toward, as the camera may still be easing back to them
+            Vector3 to = (target - camera.transform.position).normalized;
+            float Angle(string axis) => (float)typeof(PlayerLook).GetField(axis, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(look);
+            float yaw = Mathf.DeltaAngle(Angle("x"), Yaw(to)), pitch = Mathf.DeltaAngle(Angle("y"), Pitch(to));
             InputDevices.SetMouseDelta(new Vector2(yaw, -pitch) / look.lookSensitivity);
             Step();
         }
         InputDevices.SetMouseDelta(Vector2.zero);
         Step();
-        Console.WriteLine(Hits(go) ? $"aimed at {name}" : $"cannot aim at {name}");
+        Console.WriteLine(Hits(go) ? $"aimed at {name}" : $"cannot aim at {name}" + (hit.collider ? $" ({hit.collider.name} is in the way)" : ""));
     }
 
     static float Yaw(Vector3 v) => Mathf.Atan2(v.x, v.z) * Mathf.Rad2Deg;
     static float Pitch(Vector3 v) => -Mathf.Asin(Mathf.Clamp(v.y, -1, 1)) * Mathf.Rad2Deg;
 
+    static RaycastHit hit;
+
     static bool Hits(GameObject go)
     {
         var camera = Camera.main;
-        if (!camera || !Physics.Raycast(camera.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 2f)), out var hit, 1000f, PlayerInteract.raycastLayerMask))
+        hit = default;
+        if (!camera || !Physics.Raycast(camera.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 2f)), out hit, 1000f, PlayerInteract.raycastLayerMask))
             return false;
         if (go.GetComponent<Collider>()) return hit.collider.transform == go.transform;
         for (var t = hit.collider.transform; t != null; t = t.parent)

@@ -133,6 +133,7 @@ public static class Scene
 
         var volume = Make("Post Processing", null, typeof(Volume)).GetComponent<Volume>();
         volume.profile = ScriptableObject.CreateInstance<VolumeProfile>();
+        volume.profile.name = "Post Processing Profile";
         volume.profile.Add<Vignette>(true).intensity.value = 0.25f;
         volume.profile.Add<LensDistortion>(true).active = false;
 

@@ -65,17 +65,19 @@ public static class SceneParts
 
         var platform = Make("Moving Platform", origin, typeof(Rigidbody), typeof(MovingPlatform));
         Box(platform, Color.gray);
-        platform.At(18, -0.25f, 0, new Vector3(5, 0.5f, 5));
+        platform.At(18, -0.25f, 0, new Vector3(5, 0.5f, 12));
         var platformBody = platform.GetComponent<Rigidbody>();
         platformBody.useGravity = false;
         platformBody.mass = 1000;
         var moving = platform.GetComponent<MovingPlatform>();
         moving.moveSpeed = 0.25f;
-        moving.targetVelocity = new Vector3(3, 0, 0);
+        moving.targetVelocity = new Vector3(0, 0, 3);
         moving.moveCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
 
-        var ship = Make("Ship", origin, typeof(ShipPrefab));
+        var ship = Make("Ship", origin, typeof(Rigidbody), typeof(ShipPrefab));
         ship.At(2, 0, 9);
+        ship.GetComponent<Rigidbody>().drag = 1;
+        ship.GetComponent<Rigidbody>().angularDrag = 2;
         Part<AirshipPart>("Ship Hull", ship.transform, wood, body: false).At(0, 0.5f, 0);
         Part<AirshipPart>("Ship Deck", ship.transform, wood, body: false).At(1, 0.5f, 0);
         Part<Wing>("Ship Wing", ship.transform, Color.white, body: false).At(2, 0.5f, 0, new Vector3(1, 0.2f, 1));
@@ -92,7 +94,7 @@ public static class SceneParts
         var trigger = Make("Scene Trigger", origin, typeof(BoxCollider), typeof(LoadSceneOnTriggerEnter));
         trigger.layer = 2;
         trigger.GetComponent<BoxCollider>().isTrigger = true;
-        trigger.At(-10, 1, -10, Vector3.one * 2);
+        trigger.At(-10, 1, -4, Vector3.one * 2);
     }
 
     // templates for the part spawner and the death screen's respawn: copies of the built parts, kept inactive

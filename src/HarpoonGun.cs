@@ -77,7 +77,7 @@ public class HarpoonGun : RotatingInspectable, IInspectable {
 		if (inspecting) {
 			if (harpoonFired) {
 				// Retracting/Extending spear length
-				if (playerInteract.input.SecondaryAction) {
+				if (focusedPlayerInteract.input.SecondaryAction) {
 					Vector3 distanceBetweenSpears = harpoon.StartPosition - harpoon.EndPosition;
 
 					if (!harpoon.attached) {

@@ -228,6 +228,7 @@ public class MenuController : MonoBehaviour
                 inputManager.OnEnable(); // reenable inputs
                 print("REBOUND KEY TO " + path);
             })
+            .OnCancel(operation => { callback(null); operation.Dispose(); inputManager.OnEnable(); })
             .Start();
     }
 

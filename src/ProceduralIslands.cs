@@ -347,7 +347,7 @@ public class ProceduralIslands : MonoBehaviour
                 return true;
             }
         }
-        if (gameObject.TryGetComponent(out IAirshipPart airshipPart))
+        if (gameObject.TryGetComponent(out IAirshipPart airshipPart) && airshipPart.AirshipGroup)
         {
             for (int i = 0; i < airshipPart.AirshipGroup.parts.Count; i++)
             {

@@ -103,7 +103,6 @@ namespace UnityEngine
             cache[path] = mesh;
             return mesh;
         }
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
     }
 }

@@ -20,9 +20,7 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => destroyed ? "null" : $"{name} ({GetType().FullName})";
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) { if (Alive(obj)) EngineHost.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (Alive(obj)) EngineHost.DestroyNow(obj); }
+        public static void Destroy(Object obj) { if (Alive(obj)) EngineHost.pendingDestroys.Add(obj); }
 
         public static T FindObjectOfType<T>() where T : class { var a = FindObjectsOfType<T>(); return a.Length > 0 ? a[0] : null; }
         public static T[] FindObjectsOfType<T>() where T : class
@@ -39,12 +37,8 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, default, default);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, default, default);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
-
-        internal Object ShallowCopy() => (Object)MemberwiseClone();
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, position, rotation);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, position, rotation);
     }
 
     public sealed class GameObject : Object
@@ -54,7 +48,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public Transform transform { get; internal set; }
-        public GameObject gameObject => this;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Transform(), true) { }
@@ -87,7 +80,6 @@ namespace UnityEngine
             _activeSelf = value;
             if (was != activeInHierarchy) EngineHost.ActivationChanged(this, !was);
         }
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -186,8 +178,6 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public bool CompareTag(string t) => gameObject.tag == t;
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
@@ -214,7 +204,6 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled => _enabled && !destroyed && gameObject.activeInHierarchy;
     }
 
     public class YieldInstruction { }
@@ -251,16 +240,14 @@ namespace UnityEngine
             foreach (var co in EngineHost.coroutines) if (co.owner == this && co.routine == routine) co.done = true;
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
-        public void StopAllCoroutines() { foreach (var co in EngineHost.coroutines) if (co.owner == this) co.done = true; }
         public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type t)
+        public static T CreateInstance<T>() where T : ScriptableObject
         {
-            var o = (ScriptableObject)Activator.CreateInstance(t, true);
+            var o = (T)Activator.CreateInstance(typeof(T), true);
             EngineHost.Call(o, "Awake", null);
             EngineHost.Call(o, "OnEnable", null);
             return o;
@@ -272,14 +259,8 @@ namespace UnityEngine
         static readonly Assembly stubs = typeof(Object).Assembly;
         static readonly MethodInfo memberwise = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-        internal static Object Clone(Object original, Transform parent, bool pose, Vector3 pos, Quaternion rot)
+        internal static Object Clone(Object original, Transform parent, Vector3 pos, Quaternion rot)
         {
-            if (original is not GameObject && original is not Component)
-            {
-                var o = original.ShallowCopy();
-                o.name = original.name + "(Clone)";
-                return o;
-            }
             var src = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<(Component, Component)>();
@@ -291,9 +272,9 @@ namespace UnityEngine
             root._activeSelf = false;
             foreach (var go in made) { EngineHost.objects.Add(go); EngineHost.components.AddRange(go.components); }
             var rt = root.transform;
-            if (pose) { rt.SetParent(parent, false); rt.position = pos; rt.rotation = rot; }
-            else if (parent != null) rt.SetParent(parent, false);
-            else { rt.position = src.transform.position; rt.rotation = src.transform.rotation; }
+            rt.SetParent(parent, false);
+            rt.position = pos;
+            rt.rotation = rot;
             root.SetActive(active);
             return original is GameObject ? root : (Object)map[original];
         }
@@ -342,8 +323,10 @@ namespace UnityEngine
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.Assembly == stubs) return !t.IsInterface;
             if (t.IsInterface || typeof(Delegate).IsAssignableFrom(t) || (t.Namespace ?? "").StartsWith("System")) return false;
-            return (t.Attributes & TypeAttributes.Serializable) != 0;
+            return Ser(t);
         }
+
+        static bool Ser(Type t) => t.IsDefined(typeof(SerializableAttribute), false);
 
         static object Copy(object v, Dictionary<object, object> map)
         {
@@ -372,7 +355,7 @@ namespace UnityEngine
                 foreach (var x in (IList)v) nl.Add(Copy(x, map));
                 return nl;
             }
-            if ((t.Attributes & TypeAttributes.Serializable) == 0 || (t.Namespace ?? "").StartsWith("System")) return v;
+            if (!Ser(t) || (t.Namespace ?? "").StartsWith("System")) return v;
             var n = memberwise.Invoke(v, null);
             map[v] = n;
             for (; t != null && t != typeof(object); t = t.BaseType)

@@ -115,7 +115,7 @@ namespace UnityEngine
                 if (f != null) sharedMesh = f.sharedMesh;
             }
             c = s = Vector3.zero;
-            if (sharedMesh == null) return false;
+            if (sharedMesh == null || sharedMesh.vertexCount == 0) return false;
             var b = sharedMesh.bounds;
             c = b.center;
             s = b.size;

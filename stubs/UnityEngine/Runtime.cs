@@ -11,7 +11,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(Object obj, float due)> pendingDestroys = new List<(Object, float)>();
+        internal static readonly List<Object> pendingDestroys = new List<Object>();
         internal static int pendingScene = -1;
 
         public static Action<int> SceneBuilder;
@@ -58,12 +58,9 @@ namespace UnityEngine
             coroutines.RemoveAll(co => co.done);
             Run("LateUpdate");
             UnityEngine.UI.Graphic.RebuildDirty();
-            if (pendingDestroys.Count > 0)
-            {
-                var now = pendingDestroys.FindAll(p => p.due <= Time._time);
-                pendingDestroys.RemoveAll(p => p.due <= Time._time);
-                foreach (var p in now) DestroyNow(p.obj);
-            }
+            var doomed = pendingDestroys.ToArray();
+            pendingDestroys.Clear();
+            foreach (var o in doomed) DestroyNow(o);
             if (pendingScene >= 0)
             {
                 int n = pendingScene;
@@ -133,11 +130,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void QueueDestroy(Object o, float t)
-        {
-            pendingDestroys.Add((o, Time._time + t));
-        }
-
         internal static void DestroyNow(Object o)
         {
             if (o.destroyed) return;
@@ -203,22 +195,22 @@ namespace UnityEngine
         }
 
         // ---- messages ----
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
-        static MethodInfo Find(Type type, string name)
+        static MethodInfo Find(Type type, string name, bool withArg)
         {
-            if (methods.TryGetValue((type, name), out var m)) return m;
+            if (methods.TryGetValue((type, name, withArg), out var m)) return m;
             for (var t = type; m == null && t != null && t != typeof(Object); t = t.BaseType)
                 foreach (var x in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (x.Name == name && !x.IsGenericMethodDefinition && x.GetParameters().Length <= 1) { m = x; break; }
-            return methods[(type, name)] = m;
+                    if (x.Name == name && !x.IsGenericMethodDefinition && x.GetParameters().Length <= (withArg ? 1 : 0)) { m = x; break; }
+            return methods[(type, name, withArg)] = m;
         }
 
-        static bool Has(Component c, string name) => Find(c.GetType(), name) != null;
+        static bool Has(Component c, string name) => Find(c.GetType(), name, false) != null;
 
         internal static object Call(Object target, string name, object arg)
         {
-            var m = Find(target.GetType(), name);
+            var m = Find(target.GetType(), name, arg != null);
             if (m == null) return null;
             try { return m.Invoke(target, m.GetParameters().Length == 1 ? new[] { arg } : null); }
             catch (TargetInvocationException ex) { Debug.LogError(ex.InnerException); return null; }
