@@ -95,9 +95,7 @@ namespace MIConvexHull
             foreach (int i in simplex) for (int k = 0; k < d; k++) inside[k] += p[i][k] / (d + 1);
             for (int skip = 0; skip <= d; skip++)
             {
-                var v = new int[d];
-                for (int k = 0, j = 0; k <= d; k++) if (k != skip) v[j++] = simplex[k];
-                faces.Add(MakeFace(p, v, inside, d));
+                faces.Add(MakeFace(p, Without(simplex.ToArray(), skip), inside, d));
             }
 
             var ridges = new Dictionary<long, int[]>();
@@ -114,8 +112,7 @@ namespace MIConvexHull
                     face.Dead = true;
                     for (int skip = 0; skip < d; skip++)
                     {
-                        var r = new int[d - 1];
-                        for (int k = 0, j = 0; k < d; k++) if (k != skip) r[j++] = face.V[k];
+                        var r = Without(face.V, skip);
                         long key = Key(r);
                         if (!ridges.Remove(key)) ridges.Add(key, r);
                     }
@@ -184,6 +181,14 @@ namespace MIConvexHull
             return m[0, 0] * (m[1, 1] * m[2, 2] - m[1, 2] * m[2, 1])
                  - m[0, 1] * (m[1, 0] * m[2, 2] - m[1, 2] * m[2, 0])
                  + m[0, 2] * (m[1, 0] * m[2, 1] - m[1, 1] * m[2, 0]);
+        }
+
+        // The indices without the one at `skip`, in order.
+        internal static int[] Without(int[] v, int skip)
+        {
+            var r = new int[v.Length - 1];
+            for (int k = 0, j = 0; k < v.Length; k++) if (k != skip) r[j++] = v[k];
+            return r;
         }
 
         internal static long Key(int[] r)

@@ -36,9 +36,7 @@ namespace MIConvexHull
                 for (int k = 0; k < 4; k++) cell.Vertices[k] = data[f.V[k]];
                 for (int skip = 0; skip < 4; skip++)
                 {
-                    var r = new int[3];
-                    for (int k = 0, j = 0; k < 4; k++) if (k != skip) r[j++] = f.V[k];
-                    long key = Hull.Key(r);
+                    long key = Hull.Key(Hull.Without(f.V, skip));
                     if (open.Remove(key, out var other)) edges.Add(new VoronoiEdge<TVertex, TCell> { Source = other, Target = cell });
                     else open.Add(key, cell);
                 }

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
 
     public class InputAction
     {
@@ -99,23 +99,20 @@ namespace UnityEngine.InputSystem
             Fire(performed, 2);
         }
 
-        void Fire(Action<CallbackContext> callbacks, int phase) => callbacks?.Invoke(new CallbackContext(this, phase, value));
+        void Fire(Action<CallbackContext> callbacks, int phase) => callbacks?.Invoke(new CallbackContext(phase, value));
 
         public struct CallbackContext
         {
             readonly int phase;
             readonly Vector2 value;
 
-            internal CallbackContext(InputAction action, int phase, Vector2 value)
+            internal CallbackContext(int phase, Vector2 value)
             {
-                this.action = action;
                 this.phase = phase;
                 this.value = value;
             }
 
-            public InputAction action { get; }
             public bool started => phase == 1;
-            public bool performed => phase == 2;
             public bool canceled => phase == 3;
             public TValue ReadValue<TValue>() where TValue : struct => As<TValue>(value);
             public bool ReadValueAsButton() => value != Vector2.zero;

@@ -25,7 +25,6 @@ namespace UnityEngine.InputSystem
 
             public InputAction action { get; }
             public InputControl selectedControl { get; private set; }
-            public bool completed { get; private set; }
             public bool canceled { get; private set; }
 
             public RebindingOperation WithControlsExcluding(string path)
@@ -53,7 +52,7 @@ namespace UnityEngine.InputSystem
 
             public RebindingOperation Start()
             {
-                completed = canceled = false;
+                canceled = false;
                 selectedControl = null;
                 held = new List<InputControl>(InputDevices.down);
                 InputSystem.rebinds.Remove(this);
@@ -79,7 +78,6 @@ namespace UnityEngine.InputSystem
                     }
                     if (excluded.Exists(control.Matches)) continue;
                     selectedControl = control;
-                    completed = true;
                     action.paths[bindingIndex] = control;
                     InputSystem.rebinds.Remove(this);
                     onComplete?.Invoke(this);

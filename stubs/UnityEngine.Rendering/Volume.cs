@@ -42,8 +42,6 @@ namespace UnityEngine.Rendering
         public VolumeParameter(T value) { m_Value = value; }
 
         public virtual T value { get => m_Value; set => m_Value = value; }
-
-        public virtual void Interp(T from, T to, float t) => m_Value = t > 0f ? to : from;
     }
 
     [Serializable]
@@ -51,7 +49,7 @@ namespace UnityEngine.Rendering
     {
         public FloatParameter(float value) : base(value) { }
 
-        public override void Interp(float from, float to, float t) => m_Value = from + (to - from) * t;
+        public void Interp(float from, float to, float t) => m_Value = from + (to - from) * t;
     }
 
     [Serializable]

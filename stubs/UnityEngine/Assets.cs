@@ -18,7 +18,6 @@ namespace UnityEngine
         public Color[] colors { get => (Color[])_colors.Clone(); set => _colors = (Color[])(value ?? new Color[0]).Clone(); }
         public int[] triangles { get => (int[])_triangles.Clone(); set { _triangles = (int[])(value ?? new int[0]).Clone(); RecalculateBounds(); } }
         public int vertexCount => _vertices.Length;
-        public void Clear() { _vertices = new Vector3[0]; _normals = new Vector3[0]; _colors = new Color[0]; _triangles = new int[0]; bounds = default; }
         public void RecalculateBounds()
         {
             if (_vertices.Length == 0) { bounds = default; return; }

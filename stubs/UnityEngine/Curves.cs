@@ -15,19 +15,12 @@ namespace UnityEngine
     public class AnimationCurve
     {
         Keyframe[] _keys;
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public Keyframe[] keys
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get => (Keyframe[])_keys.Clone();
-            set { _keys = (Keyframe[])(value ?? new Keyframe[0]).Clone(); Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time)); }
+            _keys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
+            Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
         }
-        public int length => _keys.Length;
         public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-        {
-            float s = (v1 - v0) / (t1 - t0);
-            return new AnimationCurve(new Keyframe(t0, v0, s, s), new Keyframe(t1, v1, s, s));
-        }
         public float Evaluate(float time)
         {
             var k = _keys;

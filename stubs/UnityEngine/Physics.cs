@@ -6,13 +6,11 @@ using System.Runtime.CompilerServices;
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    public enum RigidbodyInterpolation { None = 0, Interpolate = 1 }
 
     public struct LayerMask
     {
         int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int value) => new LayerMask { m_Mask = value };
     }
@@ -35,7 +33,6 @@ namespace UnityEngine
         internal Vector3 m_RelativeVelocity;
         public Vector3 relativeVelocity => m_RelativeVelocity;
         public Rigidbody rigidbody => m_Rigidbody;
-        public Collider collider => m_Collider;
         public Transform transform => m_Rigidbody != null ? m_Rigidbody.transform : m_Collider.transform;
         public GameObject gameObject => m_Collider.gameObject;
     }
@@ -543,10 +540,10 @@ namespace UnityEngine
             return !inside;
         }
 
-        static bool Accepts(Collider c, int layerMask, QueryTriggerInteraction q, out Box b)
+        static bool Accepts(Collider c, int layerMask, out Box b)
         {
             b = default;
-            return c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && !(c.isTrigger && q == QueryTriggerInteraction.Ignore) && c.GetBox(out b, false);
+            return c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.GetBox(out b, false);
         }
 
         static bool Solid(Collider c)
@@ -555,7 +552,7 @@ namespace UnityEngine
             return body == null || body.detectCollisions;
         }
 
-        static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q, bool boxCast, Box cast, out RaycastHit hit)
+        static bool Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, bool boxCast, Box cast, out RaycastHit hit)
         {
             hit = default;
             var dir = direction.normalized;
@@ -563,7 +560,7 @@ namespace UnityEngine
             float best = maxDistance;
             foreach (var c in Live(s_Colliders))
             {
-                if (!Accepts(c, layerMask, q, out var b) || !Near(origin, dir, best, b.c, b.r + cast.r)) continue;
+                if (!Accepts(c, layerMask, out var b) || !Near(origin, dir, best, b.c, b.r + cast.r)) continue;
                 c.Axes(ref b);
                 if (!RayBox(origin, dir, b, boxCast ? Grow(cast, b) : Vector3.zero, out float t, out var n) || t > best || !Solid(c)) continue;
                 best = t;
@@ -581,18 +578,18 @@ namespace UnityEngine
             return new Box { c = center, x = orientation * Vector3.right, y = orientation * Vector3.up, z = orientation * Vector3.forward, e = e, r = e.magnitude };
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction, false, default, out hitInfo);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+            => Cast(ray.origin, ray.direction, maxDistance, layerMask, false, default, out hitInfo);
 
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(center, direction, maxDistance, layerMask, queryTriggerInteraction, true, MakeBox(center, halfExtents, orientation), out hitInfo);
+        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+            => Cast(center, direction, maxDistance, layerMask, true, MakeBox(center, halfExtents, orientation), out hitInfo);
 
-        public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layermask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layermask = DefaultRaycastLayers)
         {
             var a = MakeBox(center, halfExtents, orientation);
             foreach (var c in Live(s_Colliders))
             {
-                if (!Accepts(c, layermask, queryTriggerInteraction, out var b)) continue;
+                if (!Accepts(c, layermask, out var b)) continue;
                 float r = a.r + b.r;
                 if ((a.c - b.c).sqrMagnitude > r * r) continue;
                 c.Axes(ref b);

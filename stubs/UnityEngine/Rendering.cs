@@ -80,12 +80,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
-
-        public void SetPositions(Vector3[] positions)
-        {
-            System.Array.Copy(positions, m_Positions, Mathf.Min(positions.Length, m_Positions.Length));
-        }
     }
 
     public class Light : Behaviour

@@ -124,7 +124,7 @@ namespace UnityEngine
                 foreach (var c in go.components.ToArray())
                 {
                     Disable(c);
-                    foreach (var co in coroutines) if (co.owner == c) co.done = true;
+                    StopCoroutines(c);
                 }
                 foreach (var t in go.transform.children.ToArray()) if (t.gameObject._activeSelf) ActivationChanged(t.gameObject, false);
             }
@@ -144,7 +144,7 @@ namespace UnityEngine
             else if (o is Component c)
             {
                 if (c.gameObject.activeInHierarchy) Disable(c);
-                foreach (var co in coroutines) if (co.owner == c) co.done = true;
+                StopCoroutines(c);
                 if (c.awoken) Call(c, "OnDestroy", null);
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
@@ -157,7 +157,7 @@ namespace UnityEngine
         {
             foreach (var c in go.components.ToArray())
             {
-                foreach (var co in coroutines) if (co.owner == c) co.done = true;
+                StopCoroutines(c);
                 if (c.awoken && !c.destroyed) Call(c, "OnDestroy", null);
                 c.destroyed = true;
                 components.Remove(c);
@@ -168,6 +168,8 @@ namespace UnityEngine
         }
 
         // ---- coroutines ----
+        static void StopCoroutines(Component c) { foreach (var co in coroutines) if (co.owner == c) co.done = true; }
+
         internal static void Step(Coroutine co)
         {
             while (!co.done)
