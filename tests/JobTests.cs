@@ -10,15 +10,24 @@ using Object = UnityEngine.Object;
 // One test a job of shared/jobs.md, played through the example's host as typed commands.
 public class JobTests
 {
-    static string Run(params string[] lines)
+    // statics a fresh game starts with, which Host.Start does not reset and other tests (Rules*) leave set
+    public JobTests()
+    {
+        ProceduralIslands.cleanupList.Clear();
+        Wind.wind = Vector3.zero;
+        FloatingWorldOrigin.OnOriginMoved = null;
+    }
+
+    static string Log(Action act)
     {
         var old = Console.Out;
         var output = new StringWriter();
         Console.SetOut(output);
-        try { foreach (var line in lines) Host.Execute(line); }
+        try { act(); }
         finally { Console.SetOut(old); }
         return output.ToString();
     }
+    static string Run(params string[] lines) => Log(() => { foreach (var line in lines) Host.Execute(line); });
 
     static GameObject Find(string name) => Host.Find(name);
     static T Get<T>(string name) => Find(name).GetComponent<T>();
@@ -134,6 +143,11 @@ public class JobTests
         Assert.False(engine.GetComponent<AirshipPart>().AirshipGroup);
         Assert.Equal("World Origin", engine.transform.parent.name);
         Assert.Equal(25, engine.GetComponent<Rigidbody>().mass);
+        var ship = Get<AirshipGroup>("Ship");
+        Run(Place("Start Island").Concat(Collect("Ship Wing")).ToArray());
+        Assert.True(ship && Get<AirshipPart>("Ship Wing").heldByPlayer);
+        Assert.Equal(2, ship.parts.Count);
+        Assert.Equal(50, ship.rigidbody.mass);
     }
 
     [Fact]
@@ -287,8 +301,11 @@ public class JobTests
         Run("wait 5");
         Assert.True(ride.attached);
         Vector3 before = Player.position;
+        var segments = Get<Harpoon>("Harpoon").rope.ropeSegments;
+        Vector3 along = (segments[^1].posNow - segments[0].posNow).normalized;
         Run("press w", "wait 60", "release w");
         Assert.True(Vector3.Distance(before, Player.position) > 1);
+        Assert.True(Vector3.Dot(Player.position - before, along) > 1.5f, "along the rope " + (Player.position - before));
         Run("press space", "release space", "wait 2");
         Assert.False(ride.attached);
         Assert.Equal(0, Get<PlayerInteract>("Player").InteractionLockRequests);
@@ -420,7 +437,7 @@ public class JobTests
         Run("click Options");
         Assert.True(options.transform.localScale.x > scale.x + 0.01f);
         Assert.NotEqual(color, graphic.color);
-        Assert.True(animate.FloatValue > 0.05f);
+        Assert.True(animate.FloatValue > 0.25f, animate.FloatValue.ToString()); // past hover's 0.5 lerp toward click's 1
         Run("wait 120");
         Assert.Equal(scale.x, options.transform.localScale.x, 0.01f);
         Assert.True(animate.FloatValue < 0.05f);
@@ -474,12 +491,17 @@ public class JobTests
         Assert.Equal(Biomes.Biome.Desert, Biomes.GetBiome(new Color(1, 0, 0)));
         Assert.Equal(Biomes.Biome.Lush, Biomes.GetBiome(0.3f));
         Assert.True(Enum.IsDefined(typeof(Biomes.Biome), Biomes.GetBiome(gradient)));
+        Assert.Equal(Biomes.Biome.Cold, Biomes.GetBiome(gradient)); // the middle key, blue
         var points = new[] { Vector3.zero, Vector3.right, Vector3.up, Vector3.forward, Vector3.one };
         var hull = ConvexHull.GenerateMesh(points);
         Assert.True(hull.triangles.Length >= 12);
         var rock = RockGenerator.GenerateRock(1, 2, Vector3.one, 0.2f);
         Assert.True(rock.vertexCount > 0 && rock.triangles.Length > 0);
-        Assert.True(Voronoi.GenerateVoronoiMesh(new[] { 1, 2, 4, 8, 16, 32, 64, 128 }.Select(i => new Vector3(i % 3 - 1, i % 5 - 2, i % 7 - 3) + Vector3.one * 0.1f * (i % 4)).ToArray(), Vector3.zero).vertexCount > 0);
+        Assert.True(RockGenerator.GenerateRock(1, 2, new Vector3(3, 1, 1), 0.2f).bounds.size.x > rock.bounds.size.x);
+        var voronoi = Voronoi.GenerateVoronoiMesh(new[] { 1, 2, 4, 8, 16, 32, 64, 128 }.Select(i => new Vector3(i % 3 - 1, i % 5 - 2, i % 7 - 3) + Vector3.one * 0.1f * (i % 4)).ToArray(), Vector3.zero);
+        Assert.True(voronoi.vertexCount > 0);
+        var cell = voronoi.bounds; // holds the origin
+        Assert.True(Mathf.Abs(cell.center.x) < cell.extents.x && Mathf.Abs(cell.center.y) < cell.extents.y && Mathf.Abs(cell.center.z) < cell.extents.z, cell + "");
 
         var child = new PowerSource { ConnectedParts = new() };
         var source = new PowerSource { ConnectedParts = new() { child }, PoweredParent = true };
@@ -498,6 +520,7 @@ public class JobTests
         Assert.Equal(370, PlayerLook.ClampAngle(730));
         var movement = Get<PlayerMovement>("Player");
         Assert.Equal(Vector3.zero, movement.ComputeTorque(Player.rotation), new Vec(0.01f));
+        Assert.True(movement.ComputeTorque(Player.rotation * Quaternion.Euler(0, 90, 0)).y > 1);
 
         var canvas = Find("Canvas").transform;
         foreach (var type in new[] { typeof(ColoredRect), typeof(RectOutline), typeof(RectGradient), typeof(Polygon), typeof(PolygonRay), typeof(PolygonOutline), typeof(PolygonGradient), typeof(PolygonOutlineGradient) })
@@ -509,15 +532,22 @@ public class JobTests
             type.GetMethod("SetThickness")?.Invoke(shape.GetComponent(type), new object[] { 3f });
         }
         Run("wait 1");
-        foreach (var type in new[] { typeof(ColoredRect), typeof(RectOutline), typeof(RectGradient), typeof(Polygon), typeof(PolygonRay), typeof(PolygonOutline), typeof(PolygonGradient), typeof(PolygonOutlineGradient) })
-            Assert.True(Find(type.Name).GetComponent<UnityEngine.UI.Graphic>().canvasRenderer.vertexCount > 0, type.Name);
+        // vertex counts with 5 sides (8 by default)
+        var vertices = new[] { (typeof(ColoredRect), 4), (typeof(RectOutline), 8), (typeof(RectGradient), 4), (typeof(Polygon), 6), (typeof(PolygonRay), 6), (typeof(PolygonOutline), 10), (typeof(PolygonGradient), 10), (typeof(PolygonOutlineGradient), 10) };
+        foreach (var (type, count) in vertices)
+        {
+            var shape = Find(type.Name).GetComponent(type);
+            Assert.True(((UnityEngine.UI.Graphic)shape).canvasRenderer.vertexCount > 0, type.Name);
+            Assert.Equal(count, ((UnityEngine.UI.Graphic)shape).canvasRenderer.vertexCount);
+            Assert.Equal(3f, type.GetField("thickness")?.GetValue(shape) ?? 3f);
+        }
 
         var test = new GameObject("Test", typeof(RectTransform), typeof(ColoredRect), typeof(TestScript));
         var menu = Get<MenuController>("Player");
         string log = Run("wait 1");
-        menu.RebindTest(null, null);
-        menu.RebindTest1(null, null, null, null);
         Assert.Contains("RGBA", log);
+        log = Log(() => { menu.RebindTest(null, null); menu.RebindTest1(null, null, null, null); });
+        Assert.Equal(new[] { "0", "e" }, log.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
     }
 
     class Vec : System.Collections.Generic.IEqualityComparer<Vector3>
