@@ -14,14 +14,14 @@ public static class Host
 {
     static readonly HashSet<string> changed = new();
 
-    public static void Start(int scene = 0, int seed = 1)
+    public static void Start()
     {
         CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         EngineHost.Reset();
         EngineHost.SceneBuilder = Scene.Build;
         // one world for every run (Unity seeds at random), so a typed session plays the same way again
-        UnityEngine.Random.InitState(seed);
-        Scene.Build(scene);
+        UnityEngine.Random.InitState(1);
+        Scene.Build(0);
         Step();
     }
 
