@@ -15,6 +15,7 @@ public class AirshipGroup : MonoBehaviour
         {
             rigidbody = gameObject.AddComponent<Rigidbody>();
             rigidbody.drag = 1;
+            rigidbody.angularDrag = 2;
         }
     }
 
@@ -39,6 +40,10 @@ public class AirshipGroup : MonoBehaviour
         if (part is FloatingRigidbody)
         {
             neverUseGravity = true;
+            rigidbody.useGravity = false;
+        }
+        else if (part is GravityCore && !neverUseGravity)
+        {
             rigidbody.useGravity = false;
         }
         part.AirshipGroup = this;

@@ -197,12 +197,14 @@ public class JobTests
         Run("wait 60");
         Assert.True(Vector3.Dot(cube.position - start, Get<Wind>("Wind").windDirection) > 0.02f, (cube.position - start).ToString());
 
-        Run(Collect("Gravity Core"));
-        Run(Place("Wood Cube"));
+        Run(Collect("Wood Cube"));
+        Put(new Vector3(3, 1, 1)); // facing the Gravity Core's free side
+        Run(Place("Gravity Core"));
         var group = Get<AirshipPart>("Wood Cube").AirshipGroup;
+        Assert.Equal(2, group.parts.Count);
         Assert.False(group.rigidbody.useGravity);
         Run(Collect("Gravity Core 2"));
-        Run(Place("Gravity Core"));
+        Run(Place("Wood Cube"));
         Assert.False(group.allowPlacing);
         Run("wait 150");
         Assert.False(group);
@@ -211,6 +213,17 @@ public class JobTests
             Assert.Null(Get<AirshipPart>(n).AirshipGroup);
             Assert.NotNull(Get<Rigidbody>(n));
         });
+
+        // a Wing levels a group the player built tilted
+        Run(Collect("Wood Engine"));
+        Run(Place("Start Island").Take(2).Concat(new[] { "press r", "mouse 0 100", "wait 20", "mouse 0 0", "release r" }).Concat(Place("Start Island").Skip(2)).ToArray());
+        Assert.True(Quaternion.Angle(Find("Wood Engine").transform.rotation, Quaternion.Euler(0, Find("Wood Engine").transform.eulerAngles.y, 0)) > 80);
+        Run(Collect("Wing"));
+        Run(Place("Wood Engine"));
+        var winged = Get<AirshipPart>("Wing").AirshipGroup;
+        Run("wait 180");
+        for (int i = 0; i < 6; i++, Run("wait 10"))
+            Assert.True(Quaternion.Angle(winged.transform.rotation, Quaternion.Euler(0, winged.transform.eulerAngles.y, 0)) < 10);
     }
 
     [Fact]
@@ -498,10 +511,11 @@ public class JobTests
         var rock = RockGenerator.GenerateRock(1, 2, Vector3.one, 0.2f);
         Assert.True(rock.vertexCount > 0 && rock.triangles.Length > 0);
         Assert.True(RockGenerator.GenerateRock(1, 2, new Vector3(3, 1, 1), 0.2f).bounds.size.x > rock.bounds.size.x);
-        var voronoi = Voronoi.GenerateVoronoiMesh(new[] { 1, 2, 4, 8, 16, 32, 64, 128 }.Select(i => new Vector3(i % 3 - 1, i % 5 - 2, i % 7 - 3) + Vector3.one * 0.1f * (i % 4)).ToArray(), Vector3.zero);
+        var near = new[] { 1, 2, 4, 8, 16, 32, 64, 128 }.Select(i => new Vector3(i % 3 - 1, i % 5 - 2, i % 7 - 3) + Vector3.one * 0.1f * (i % 4)).ToArray();
+        var offset = new Vector3(10, 0, -4);
+        var voronoi = Voronoi.GenerateVoronoiMesh(near, offset);
         Assert.True(voronoi.vertexCount > 0);
-        var cell = voronoi.bounds; // holds the origin
-        Assert.True(Mathf.Abs(cell.center.x) < cell.extents.x && Mathf.Abs(cell.center.y) < cell.extents.y && Mathf.Abs(cell.center.z) < cell.extents.z, cell + "");
+        Assert.All(voronoi.vertices, v => Assert.True((v - offset).magnitude <= near.Max(p => p.magnitude), v + "")); // among the points about the origin
 
         var child = new PowerSource { ConnectedParts = new() };
         var source = new PowerSource { ConnectedParts = new() { child }, PoweredParent = true };

@@ -140,12 +140,17 @@ public class WorldRules : RulesBase
     }
 
     [Fact]
-    public void RockIsClosedAndTheSameForTheSameSeed()
+    public void RockIsClosedOfItsSizeAndTheSameForTheSameSeed()
     {
         RockGenerator.InitializeCubeMesh();
         var size = new Vector3(2, 1, 1.5f);
         Mesh rock = RockGenerator.GenerateRock(5, 4, size, 0.3f);
         AssertClosedAndOutward(rock);
+        foreach (var (mesh, asked) in new[] { (rock, size), (RockGenerator.GenerateRock(5, 4, new Vector3(4, 1, 1.5f), 0.3f), new Vector3(4, 1, 1.5f)) })
+        {
+            Vector3 b = mesh.bounds.size;
+            Assert.All(new[] { b.x / asked.x, b.y / asked.y, b.z / asked.z }, ratio => Assert.InRange(ratio, 0.5f, 1.5f));
+        }
         Assert.Equal(rock.vertices, RockGenerator.GenerateRock(5, 4, size, 0.3f).vertices);
         Assert.NotEqual(rock.vertices, RockGenerator.GenerateRock(6, 4, size, 0.3f).vertices);
     }
