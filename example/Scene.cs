@@ -73,8 +73,8 @@ public static class Scene
     static object Convert(object value, Type type) =>
         value is IConvertible && type.IsPrimitive ? System.Convert.ChangeType(value, type) : value;
 
-    public static AnimationCurve Line(float from, float to, float end = 1) =>
-        new AnimationCurve(new Keyframe(0, from, (to - from) / end, (to - from) / end), new Keyframe(end, to, (to - from) / end, (to - from) / end));
+    public static AnimationCurve Line(float from, float to) =>
+        new AnimationCurve(new Keyframe(0, from, to - from, to - from), new Keyframe(1, to, to - from, to - from));
 
     public static void Build(int index)
     {
@@ -90,7 +90,6 @@ public static class Scene
 
         var player = Make("Player", origin, typeof(Rigidbody), typeof(BoxCollider), typeof(InputManager), typeof(PlayerInteract),
             typeof(PlayerMovement), typeof(GrapplingHook), typeof(LineRenderer), typeof(MenuController));
-        Mirror.NetworkBehaviour.localPlayer = player;
         player.layer = 8;
         player.At(0, 1, 0);
         player.GetComponent<BoxCollider>().size = new Vector3(1, 2, 1);
@@ -148,6 +147,7 @@ public static class Scene
 
         foreach (var root in roots)
             root.SetActive(true);
+        Mirror.NetworkBehaviour.StartLocalPlayer(player);
     }
 
     static PlayerLook Look(string name, Transform origin, GameObject player, float height, float distance, float min, float max)
@@ -179,7 +179,7 @@ public static class Scene
         islands.objectWeightingCurve = Line(0.2f, 0.6f);
         islands.minObjetAbundance = 0;
         islands.maxObjectAbundance = 1;
-        islands.objectAbundanceCurve = Line(0.02f, 0.06f, 0.01f);
+        islands.objectAbundanceCurve = Line(0.02f, 0.06f);
         islands.woodBaseColor = new Color(0.4f, 0.26f, 0.13f);
         islands.woodBaseColorWeight = 0.5f;
         islands.objectScaleCurve = Line(0, 1);

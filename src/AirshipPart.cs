@@ -262,7 +262,7 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
                     {
                         return false;
                     }
-                    targetPosition = targetAirshipGroup.transform.InverseTransformPoint(targetPosition);
+                    targetPosition = targetAirshipGroup.transform.InverseTransformPoint(targetPositionInAirship);
                     targetRotation = Quaternion.Inverse(targetAirshipGroup.transform.rotation) * targetRotation;
                 }
             }
@@ -382,7 +382,7 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
                 localHitNormal.y = Mathf.Round(localHitNormal.y);
                 localHitNormal.z = Mathf.Round(localHitNormal.z);
 
-                if (ValidSidesContains(targetedAirshipPart.validSides, sideDictionary[localHitNormal]))
+                if (sideDictionary.TryGetValue(localHitNormal, out Sides hitSide) && ValidSidesContains(targetedAirshipPart.validSides, hitSide))
                 {
                     var relativePosition = previewRotation * side.Key + targetedObjectHit.normal;
                     relativePosition.x = Mathf.Round(relativePosition.x);
@@ -537,7 +537,7 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
                     rotationLockTimer = 0f;
                 }
             }
-            else
+            else if (targetedObject)
             {
                 var rotationReference = player.rotation * targetedObject.rotation;
                 var s = Quaternion.Inverse(rotationReference) * Quaternion.Euler(new Vector3(0, playerInteract.playerLook.transform.eulerAngles.y, 0));

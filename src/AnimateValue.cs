@@ -153,13 +153,14 @@ public class AnimateValue : MonoBehaviour
                         LerpValue = LerpMaterialValue3D;
 
                         renderer3D.material = normalMaterialValue;
-                        SetLastValue = () => lastMaterialValue = renderer3D.material;
+                        SetLastValue = () => lastMaterialValue = new Material(renderer3D.material);
                         break;
 
                     case RendererType.CanvasGraphic:
                         LerpValue = LerpMaterialValueUI;
 
-                        SetLastValue = () => lastMaterialValue = rendererUI.material;
+                        rendererUI.material = new Material(rendererUI.material);
+                        SetLastValue = () => lastMaterialValue = new Material(rendererUI.material);
                         break;
                 }
                     

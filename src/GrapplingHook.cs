@@ -57,6 +57,7 @@ public class GrapplingHook : MonoBehaviour
     }
     private void LateUpdate()
     {
+        if (!hookedObject) return;
         float interpolation = (Time.time - Time.fixedTime) / Time.fixedDeltaTime;
         rope.startPosition = Vector3.Lerp(rope.startPosition, transform.localPosition, interpolation);
         rope.endPosition = Vector3.Lerp(rope.endPosition, HookPosition, interpolation);
@@ -87,7 +88,8 @@ public class GrapplingHook : MonoBehaviour
     {
         if (!hookedObject)
         {
-            BreakTether();
+            EndGrapple();
+            return;
         }
         Vector3 playerFuturePos = transform.localPosition + (playerMovement.Rigidbody.velocity * Time.fixedDeltaTime);
         Vector3 hookPos = HookPosition;

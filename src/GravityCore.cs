@@ -83,8 +83,8 @@ public class GravityCore : AirshipPart {
 		AirshipGroup group = AirshipGroup;
 		
 		for (int i = 0; i < partsCount; i++) {
-			IAirshipPart part = AirshipGroup.parts[0];
-			AirshipGroup.RemovePart(part);
+			IAirshipPart part = group.parts[0];
+			group.RemovePart(part);
 			part.transform.SetParent(FloatingWorldOrigin.origin);
 			part.Rigidbody = part.transform.gameObject.AddComponent<Rigidbody>();
 			if (part is FloatingRigidbody) {

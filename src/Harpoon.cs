@@ -145,7 +145,7 @@ public class Harpoon : MonoBehaviour, IInteractable, IInteractInfo {
 
 			if (distance > rope.maxLength) {
 				Vector3 distanceForce = (deltaBack - spearFront).normalized * rope.maxLength + spearFront - spearBack - deltaPosition;
-				float forceMultiplier = (distance - length) * elasticity;
+				float forceMultiplier = (distance - rope.maxLength) * elasticity;
 				
 				if (forceMultiplier > 1) {
 					forceMultiplier = 1;

@@ -106,16 +106,12 @@ public class PlayerInteract : NetworkBehaviour
 
 	void Awake()
 	{
-		//don't interact with object ray cast if local player
-		if (isLocalPlayer)
-		{
-			playerMovement = GetComponent<PlayerMovement>();
-			cameraTransform = playerLook.GetComponent<Transform>();
-			input = GetComponent<InputManager>();
+		playerMovement = GetComponent<PlayerMovement>();
+		cameraTransform = playerLook.GetComponent<Transform>();
+		input = GetComponent<InputManager>();
 
-			interactOutlineThickness = interactionInfoTitleOutline.thickness;
-            interactionInfoTitleOutline.thickness = 0f;
-		}
+		interactOutlineThickness = interactionInfoTitleOutline.thickness;
+		interactionInfoTitleOutline.thickness = 0f;
 	}
 
 	public void OnEnable()
@@ -130,6 +126,9 @@ public class PlayerInteract : NetworkBehaviour
 			input.SecondaryActionReleased += UnlockCrosshair;
 		}
 	}
+
+	//the networking layer marks the local player only after Awake and OnEnable have run
+	public override void OnStartLocalPlayer() => OnEnable();
 
 	public void OnDisable()
 	{
@@ -399,9 +398,9 @@ public class PlayerInteract : NetworkBehaviour
 		{
 			//when the player is standing on the ground, there is slight coming from player moving in a FUN
 			//this affects the accuracy of raycasting as we are checking over two different frames due to input updating per frame while moving updating per FUN
-			//so, we can calculate an additional velocity based on change in player position and use that to offset the raycast position
+			//so, we can take the change in player position over the last FUN and use that to offset the raycast position
 
-			playerVelocity = (playerMovement.transform.localPosition - previousPlayerPosition) * Time.fixedDeltaTime;
+			playerVelocity = playerMovement.transform.localPosition - previousPlayerPosition;
 			previousPlayerPosition = playerMovement.transform.localPosition;
 
 			if (raycastTransformRequested)
@@ -438,11 +437,11 @@ public class PlayerInteract : NetworkBehaviour
 				{
 					for (int i = 0; i < focusedAirshipPart.renderers.Length; i++)
 					{
-						List<Material> materials = focusedAirshipPart.renderers[i].materials.ToList();
+						List<Material> materials = focusedAirshipPart.renderers[i].sharedMaterials.ToList();
 						materials.RemoveAt(materials.Count - 1); //remove outline fill material
 						materials.RemoveAt(materials.Count - 1); //remove outline mask material
 
-						focusedAirshipPart.renderers[i].materials = materials.ToArray();
+						focusedAirshipPart.renderers[i].sharedMaterials = materials.ToArray();
 					}
 				}
 				
@@ -452,11 +451,11 @@ public class PlayerInteract : NetworkBehaviour
 				//add new outline
 				for (int i = 0; i < focusedAirshipPart.renderers.Length; i++)
 				{
-					List<Material> materials = focusedAirshipPart.renderers[i].materials.ToList();
+					List<Material> materials = focusedAirshipPart.renderers[i].sharedMaterials.ToList();
 					materials.Add(outlineMaskMaterial); //add outline mask material
 					materials.Add(outlineFillMaterial); //add outline fill material
 
-					focusedAirshipPart.renderers[i].materials = materials.ToArray();
+					focusedAirshipPart.renderers[i].sharedMaterials = materials.ToArray();
 				}
 			}
 		}
@@ -465,11 +464,11 @@ public class PlayerInteract : NetworkBehaviour
 			//remove outline
 			for (int i = 0; i < focusedAirshipPart.renderers.Length; i++)
 			{
-				List<Material> materials = focusedAirshipPart.renderers[i].materials.ToList();
+				List<Material> materials = focusedAirshipPart.renderers[i].sharedMaterials.ToList();
 				materials.RemoveAt(materials.Count - 1); //remove outline fill material
 				materials.RemoveAt(materials.Count - 1); //remove outline mask material
 
-				focusedAirshipPart.renderers[i].materials = materials.ToArray();
+				focusedAirshipPart.renderers[i].sharedMaterials = materials.ToArray();
 			}
 
 			focusedAirshipPart = null;

@@ -3,7 +3,7 @@
  * Grounded and record the body standing underneath, then works out the velocity that body passes
  * on, then turns input into a clamped velocity change. Update turns the body toward targetRotation
  * separately and adds the supporting body's yaw so the player spins with it. Jump is attached to
- * the input manager's JumpPressed event in Awake, and every method returns early on instances that
+ * the input manager's JumpPressed event in OnStartLocalPlayer, and every method returns early on instances that
  * are not the local player. Any interaction lock request reported by PlayerInteract zeroes
  * movement input and blocks jumping.
  */
@@ -72,7 +72,7 @@ public class PlayerMovement : NetworkBehaviour {
    public float maxAirVelocityChange;
    private Vector3 prevVelocity;
 
-   void Awake() {
+   public override void OnStartLocalPlayer() {
       print(1);
       if (!isLocalPlayer) return;
       print(2);

@@ -118,14 +118,11 @@ public class ProceduralIslands : MonoBehaviour
         // activate chunks around each player
         for (int i = 0; i < players.Length; i++)
         {
-            if (checkPlayerPos)
+            // a player standing still keeps the chunks around them active
+            if (!checkPlayerPos || Vector3.Distance(players[i].localPosition, prevPlayerPosition[i]) != 0)
             {
-                if (Vector3.Distance(players[i].localPosition, prevPlayerPosition[i]) == 0)
-                {
-                    continue;
-                }
+                islandUnloaded = true;
             }
-            islandUnloaded = true;
             Vector2Int playerChunk = new(Mathf.FloorToInt(players[i].localPosition.x / chunkSize), Mathf.FloorToInt(players[i].localPosition.z / chunkSize));
             Vector2Int coordinate = playerChunk;
             LoadChunk(coordinate);
@@ -259,7 +256,7 @@ public class ProceduralIslands : MonoBehaviour
 
         int subtypes = Random.Range(minObjectSubtypes, maxObjectSubtypes); // how many different object types we'll generate, also how many times we'll spawn object instances
 
-        float abundance = objectAbundanceCurve.Evaluate(Random.Range(minObjetAbundance, maxObjectAbundance) * 0.01f); // 0-1
+        float abundance = objectAbundanceCurve.Evaluate(Random.Range(minObjetAbundance, maxObjectAbundance)); // 0-1
         Color randColor = Random.ColorHSV(); // color for base subtype colors, some subtypes are inverted or slightly color shifted from this color
         List<int> triangles = Enumerable.Range(0, island.topMeshData.triangles.Length / 3).ToList(); // list of indicies to spawn trees at which gets removed of indicies as we spawn objects
 
@@ -267,9 +264,9 @@ public class ProceduralIslands : MonoBehaviour
         {
             float scale = objectScaleCurve.Evaluate(Random.value) * (proceduralObject.maxSize - proceduralObject.minSize) + proceduralObject.minSize;
             int spawnableVertices = (int)(weight * abundance * island.topMeshData.vertices.Length);
-            if (spawnableVertices > island.topMeshData.vertices.Length)
+            if (spawnableVertices > triangles.Count)
             {
-                spawnableVertices = island.topMeshData.vertices.Length;
+                spawnableVertices = triangles.Count;
             }
             for (int v = 0; v < spawnableVertices; v++)
             {

@@ -67,6 +67,7 @@ public static class RockGenerator
             vertices[i] = point;
         }
 
+        Object.Destroy(mesh);
         mesh = MeshUtilities.FlattenMesh(GenerateVoronoiMesh(vertices, Vector3.zero));
 
         mesh.RecalculateNormals();

@@ -168,7 +168,7 @@ public class RotatingInspectable : AirshipPart, IInspectable
 
 			horizontalRotator.rotation = Quaternion.Lerp(horizontalRotation, transform.rotation * Quaternion.Euler(0f, cameraFocus.localEulerAngles.y, 0f), 
 				EaseFunctions.EaseOutCubic(time));
-			verticalRotator.localRotation = Quaternion.Lerp(verticalRotation, Quaternion.Euler(cameraFocus.localEulerAngles.x, 0f, 0f), rotateSpeed * 
+			verticalRotator.localRotation = Quaternion.Lerp(verticalRotation, Quaternion.Euler(cameraFocus.localEulerAngles.x, 0f, 0f), 
 				EaseFunctions.EaseOutCubic(time));
 
 			yield return null;

@@ -358,7 +358,7 @@ public class TransformButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
                     currentColor = Color.Lerp(lastColor, clickColor, clickColorAnimationTime);
                     colorComponent.color = currentColor;
                 }
-                if (useFullClick == false) if (resize.x >= this.OriginalSizeVector.x + clickHorizontal - 0.5f) Clicking = false;
+                if (useFullClick == false) if (resizeAngle.eulerAngles.z >= this.OriginalSizeVector.x + clickHorizontal - 0.5f) Clicking = false;
                 #region Assign Modes
                 this.transform.localRotation = resizeAngle;
                 #endregion

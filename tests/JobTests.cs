@@ -86,6 +86,19 @@ public class JobTests
         Put(new Vector3(0, 1, 0));
         Run("wait 1");
         Assert.True(first.topGameObject.activeSelf && first.bottomGameObject.activeSelf);
+
+        // a second player standing still keeps the chunks around them while the first moves
+        EngineHost.Reset();
+        Scene.Build(0);
+        var world = Get<ProceduralIslands>("Procedural World");
+        var still = new GameObject("Second Player").transform;
+        still.SetParent(Find("World Origin").transform);
+        still.localPosition = new Vector3(3.5f * ProceduralIslands.chunkSize, 1, 0);
+        world.players = new[] { Player, still };
+        Run("wait 2");
+        Put(new Vector3(5, 1, 0));
+        Run("wait 2");
+        Assert.Contains(new Vector2Int(3, 0), world.activeChunks);
     }
 
     [Fact]
@@ -148,6 +161,24 @@ public class JobTests
         Assert.True(ship && Get<AirshipPart>("Ship Wing").heldByPlayer);
         Assert.Equal(2, ship.parts.Count);
         Assert.Equal(50, ship.rigidbody.mass);
+
+        // turning a held part while aiming at nothing
+        Assert.DoesNotContain("Exception", Run("mouse 0 40", "wait 30", "mouse 0 0", "press r", "mouse 30 0", "wait 20", "mouse 0 0", "release r", "mouse 0 -40", "wait 30", "mouse 0 0"));
+
+        // placed on a floating rock, away from the world's origin
+        var origin = Find("World Origin").transform;
+        origin.position = new Vector3(500, 0, -300);
+        var rock = new GameObject("Rock");
+        rock.transform.SetParent(origin);
+        rock.transform.localPosition = Player.localPosition + new Vector3(0, 0.5f, 3);
+        rock.AddComponent<BoxCollider>();
+        var floating = rock.AddComponent<FloatingRigidbody>();
+        floating.Rigidbody = rock.AddComponent<Rigidbody>();
+        floating.Rigidbody.useGravity = false;
+        Run(Place("Rock"));
+        var wing = Find("Ship Wing").transform;
+        Assert.Same(floating.AirshipGroup.transform, wing.parent);
+        Assert.True(Vector3.Distance(wing.position, rock.transform.position) < 1.5f, wing.position + " " + rock.transform.position);
     }
 
     [Fact]
@@ -322,6 +353,14 @@ public class JobTests
         Run("press space", "release space", "wait 2");
         Assert.False(ride.attached);
         Assert.Equal(0, Get<PlayerInteract>("Player").InteractionLockRequests);
+
+        // the hooked object is destroyed: the grapple ends
+        Put(new Vector3(0, 1, 0));
+        Run("aim Wood Cube", "press r", "wait 2");
+        Assert.True(hook.enabled);
+        Object.Destroy(Find("Wood Cube"));
+        Assert.DoesNotContain("Exception", Run("wait 10"));
+        Assert.False(hook.enabled || hook.rope.lineRenderer.enabled);
     }
 
     [Fact]

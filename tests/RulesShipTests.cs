@@ -75,8 +75,10 @@ public class ShipRules : RulesBase
         return core;
     }
 
-    [Fact]
-    public void SecondGravityCoreOverloadsAndBreaksTheGroup()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void SecondGravityCoreOverloadsAndBreaksTheGroup(bool overloadingCoreFirst)
     {
         Origin();
         GravityCore a = Core("Gravity Core", Vector3.zero), b = Core("Gravity Core 2", Vector3.up);
@@ -86,7 +88,7 @@ public class ShipRules : RulesBase
         Frames(20);
         Assert.True(group && group.allowPlacing);
         group.AddPart(b);
-        b.OnPlace();
+        (overloadingCoreFirst ? a : b).OnPlace();
         Assert.False(group.allowPlacing);
         Frames(20);
         Assert.True(group == null);
@@ -174,13 +176,13 @@ public class ShipRules : RulesBase
         new GameObject("Procedural World").AddComponent<ProceduralIslands>();
         var player = new GameObject("Player");
         player.SetActive(false);
-        Mirror.NetworkBehaviour.localPlayer = player;
         var body = player.AddComponent<Rigidbody>();
         player.AddComponent<BoxCollider>();
         player.AddComponent<InputManager>();
         var movement = player.AddComponent<PlayerMovement>();
         player.transform.rotation = Quaternion.Euler(0, 0, 90);
         player.SetActive(true);
+        Mirror.NetworkBehaviour.StartLocalPlayer(player);
         body.inertiaTensor = new Vector3(2, 3, 4);
         body.angularVelocity = new Vector3(0, 10, 0);
         Vector3 torque = movement.ComputeTorque(Quaternion.Euler(0, 90, 0) * player.transform.rotation);

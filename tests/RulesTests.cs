@@ -78,6 +78,33 @@ public class WorldRules : RulesBase
         Assert.Equal(Biomes.Biome.Lush, a.biome);
     }
 
+    [Theory]
+    [InlineData(0.2f)]
+    [InlineData(1f)]
+    public void ObjectsSpawnByAbundanceUpToEveryTriangle(float abundance)
+    {
+        Island island = Generate(11);
+        island.topGameObject = new GameObject("Island");
+        var holder = new GameObject("Procedural World");
+        holder.SetActive(false);
+        var islands = holder.AddComponent<ProceduralIslands>();
+        islands.minObjectSubtypes = 1;
+        islands.maxObjectSubtypes = 2;
+        islands.objectWeightingCurve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 1));
+        islands.minObjetAbundance = islands.maxObjectAbundance = abundance;
+        islands.objectAbundanceCurve = islands.objectScaleCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+        var variant = new GameObject("Tree");
+        variant.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+        var tree = ScriptableObject.CreateInstance<ProceduralObject>();
+        tree.variants = new[] { variant };
+        tree.biomes = new[] { new ProceduralObject.Biome { biome = island.biome } };
+        islands.GenerateObjects(island, new[] { tree }, 1);
+        int triangles = island.topMeshData.triangles.Length / 3;
+        int expected = Mathf.Min((int)(islands.objectAbundanceCurve.Evaluate(abundance) * island.topMeshData.vertices.Length), triangles);
+        Assert.True(expected > triangles / 4);
+        Assert.Equal(expected, island.topGameObject.transform.childCount);
+    }
+
     static void AssertClosedAndOutward(Mesh mesh)
     {
         Vector3[] v = mesh.vertices;

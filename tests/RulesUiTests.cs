@@ -121,6 +121,52 @@ public class UiRules : RulesBase
     }
 
     [Fact]
+    public void RotationClickEndsAtItsLimitWithoutAFullClick()
+    {
+        var go = new GameObject("Back");
+        go.SetActive(false);
+        var button = go.AddComponent<TransformButton>();
+        button.mode = TransformButton.Mode.Rotation;
+        button.changeColor = false;
+        button.useFullClick = false;
+        button.clickHorizontal = 10;
+        button.clickMotionSpeed = 5;
+        Events(button);
+        go.SetActive(true);
+        button.OnPointerEnter(null);
+        button.OnPointerDown(null);
+        Frames(30);
+        Assert.False(button.Clicking);
+    }
+
+    [Theory]
+    [InlineData(AnimateValue.RendererType.Renderer3D)]
+    [InlineData(AnimateValue.RendererType.CanvasGraphic)]
+    public void MaterialValueFollowsTheEaseOnItsOwnMaterial(AnimateValue.RendererType type)
+    {
+        var go = new GameObject("Options");
+        go.SetActive(false);
+        go.AddComponent<RectTransform>();
+        var animate = go.AddComponent<AnimateValue>();
+        animate.eventMode = AnimateValue.EventMode.None;
+        animate.valueType = AnimateValue.ValueType.Material;
+        animate.rendererType = type;
+        animate.normalMaterialValue = new Material((Shader)null) { color = Color.black };
+        animate.hoverMaterialValue = new Material((Shader)null) { color = Color.yellow };
+        if (type == AnimateValue.RendererType.Renderer3D) animate.renderer3D = go.AddComponent<MeshRenderer>();
+        else animate.rendererUI = go.AddComponent<ColoredRect>();
+        go.SetActive(true);
+        Material Shown() => type == AnimateValue.RendererType.Renderer3D ? animate.renderer3D.material : animate.rendererUI.material;
+        Color start = Shown().color;
+        animate.HoverEnter();
+        Frames(15);
+        Color expected = Color.Lerp(start, Color.yellow, EaseFunctions.EaseOutQuintic(0.25f));
+        Color shown = Shown().color;
+        Assert.True(Mathf.Abs(expected.r - shown.r) + Mathf.Abs(expected.g - shown.g) + Mathf.Abs(expected.b - shown.b) < 0.01f, $"{shown} for {expected}");
+        Assert.Equal(Color.white, UnityEngine.UI.Graphic.defaultGraphicMaterial.color);
+    }
+
+    [Fact]
     public void SelectionGroupKeepsOneButtonSelected()
     {
         var tabs = new GameObject("Tabs");

@@ -62,7 +62,7 @@ namespace UnityEngine.UI
             set { if (m_Color != value) { m_Color = value; SetVerticesDirty(); } }
         }
 
-        public virtual Material material => m_Material != null ? m_Material : defaultGraphicMaterial;
+        public virtual Material material { get => m_Material != null ? m_Material : defaultGraphicMaterial; set => m_Material = value; }
 
         public RectTransform rectTransform => transform as RectTransform;
 
