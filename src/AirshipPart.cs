@@ -221,7 +221,7 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
         if (playerInteract.RaycastFromCamera(out RaycastHit hit))
         {
             Vector3 targetPosition;
-            Vector3 targetPositionInAirship;
+            Vector3 targetWorldPosition;
             Quaternion targetRotation;
             AirshipGroup targetAirshipGroup = null;
             Transform hitTransform = hit.collider.transform;
@@ -242,14 +242,14 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
                 localHitNormal.y = Mathf.Round(localHitNormal.y);
                 localHitNormal.z = Mathf.Round(localHitNormal.z);
                 targetPosition = hitTransform.localPosition + hitTransform.localRotation * localHitNormal * (hitTransform.localScale.y / 2 + 0.5f);
-                targetPositionInAirship = targetAirshipGroup.transform.TransformPoint(targetPosition);
+                targetWorldPosition = targetAirshipGroup.transform.TransformPoint(targetPosition);
                 targetRotation = hitTransform.rotation * Quaternion.Inverse(Quaternion.FromToRotation(Quaternion.Inverse(hitTransform.rotation) * hit.normal, Vector3.up));
                 targetRotation = Quaternion.Inverse(targetAirshipGroup.transform.rotation) * targetRotation;
             }
             else
             {
-                targetPositionInAirship = hit.point + hit.normal * 0.5f;
-                targetPosition = targetPositionInAirship - FloatingWorldOrigin.origin.position;
+                targetWorldPosition = hit.point + hit.normal * 0.5f;
+                targetPosition = targetWorldPosition - FloatingWorldOrigin.origin.position;
                 targetRotation = Quaternion.FromToRotation(hitTransform.up, hit.normal) * hitTransform.rotation * player.rotation;
                 if (hitTransform.TryGetComponent<IAirshipPart>(out var part))
                 {
@@ -262,7 +262,7 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
                     {
                         return false;
                     }
-                    targetPosition = targetAirshipGroup.transform.InverseTransformPoint(targetPositionInAirship);
+                    targetPosition = targetAirshipGroup.transform.InverseTransformPoint(targetWorldPosition);
                     targetRotation = Quaternion.Inverse(targetAirshipGroup.transform.rotation) * targetRotation;
                 }
             }
@@ -276,7 +276,7 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
             }
             if (!targetPart || !(overrideResult || targetPart.OverrideOtherPlaceOnThis(this, targetPosition, targetRotation, targetAirshipGroup)))
             {
-                if (targetedAirshipPart ? (Obstructed(targetPositionInAirship, targetAirshipGroup ? targetAirshipGroup.transform.rotation * targetRotation : targetRotation) || !ConnectedToTarget()) : (Obstructed(targetPositionInAirship, targetAirshipGroup ? targetAirshipGroup.transform.rotation * targetRotation : targetRotation)))
+                if (targetedAirshipPart ? (Obstructed(targetWorldPosition, targetAirshipGroup ? targetAirshipGroup.transform.rotation * targetRotation : targetRotation) || !ConnectedToTarget()) : (Obstructed(targetWorldPosition, targetAirshipGroup ? targetAirshipGroup.transform.rotation * targetRotation : targetRotation)))
                 {
                     //obstructed
                     return false;
@@ -506,23 +506,23 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
             if (targetedAirshipPart)
             {
                 var rotationReference = targetedObject.rotation;
-                var s = Quaternion.Inverse(rotationReference) * Quaternion.Euler(new Vector3(0, playerInteract.playerLook.transform.eulerAngles.y, 0));
-                var euler = s.eulerAngles;
+                var relativeLookRotation = Quaternion.Inverse(rotationReference) * Quaternion.Euler(new Vector3(0, playerInteract.playerLook.transform.eulerAngles.y, 0));
+                var euler = relativeLookRotation.eulerAngles;
                 euler.x = Mathf.Round(euler.x / 90) * 90;
                 euler.y = Mathf.Round(euler.y / 90) * 90;
                 euler.z = Mathf.Round(euler.z / 90) * 90;
-                var e = rotationReference * Quaternion.Euler(euler);
+                var snappedRotation = rotationReference * Quaternion.Euler(euler);
 
-                playerInteract.rotationArrows.rotation = e;
+                playerInteract.rotationArrows.rotation = snappedRotation;
 
                 playerInteract.horizontalArrow.material.SetFloat("_FillAmount", rotationFromMouse.x * 0.5f);
                 playerInteract.verticalArrow.material.SetFloat("_FillAmount", rotationFromMouse.y * 0.5f);
                 if (quantized.x != 0 || quantized.y != 0)
                 {
-                    Quaternion t = Quaternion.Euler(Quaternion.Inverse(targetedObjectRotation) * e * new Vector3(quantized.y * 90, quantized.x * 90, 0));
+                    Quaternion rotationStep = Quaternion.Euler(Quaternion.Inverse(targetedObjectRotation) * snappedRotation * new Vector3(quantized.y * 90, quantized.x * 90, 0));
 
                     previousManualRotation = Quaternion.Euler(manualRotation.eulerAngles);
-                    manualRotation = previousManualRotation * ((Quaternion.Inverse(previousManualRotation) * t * previousManualRotation));
+                    manualRotation = previousManualRotation * ((Quaternion.Inverse(previousManualRotation) * rotationStep * previousManualRotation));
 
                     if (quantized.x != 0)
                     {
@@ -540,23 +540,23 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
             else if (targetedObject)
             {
                 var rotationReference = player.rotation * targetedObject.rotation;
-                var s = Quaternion.Inverse(rotationReference) * Quaternion.Euler(new Vector3(0, playerInteract.playerLook.transform.eulerAngles.y, 0));
-                var euler = s.eulerAngles;
+                var relativeLookRotation = Quaternion.Inverse(rotationReference) * Quaternion.Euler(new Vector3(0, playerInteract.playerLook.transform.eulerAngles.y, 0));
+                var euler = relativeLookRotation.eulerAngles;
                 euler.x = Mathf.Round(euler.x / 90) * 90;
                 euler.y = Mathf.Round(euler.y / 90) * 90;
                 euler.z = Mathf.Round(euler.z / 90) * 90;
-                var e = rotationReference * Quaternion.Euler(euler);
+                var snappedRotation = rotationReference * Quaternion.Euler(euler);
 
-                playerInteract.rotationArrows.rotation = targetedObjectRotation * Quaternion.Inverse(player.rotation) * e;
+                playerInteract.rotationArrows.rotation = targetedObjectRotation * Quaternion.Inverse(player.rotation) * snappedRotation;
 
                 playerInteract.horizontalArrow.material.SetFloat("_FillAmount", rotationFromMouse.x * 0.5f);
                 playerInteract.verticalArrow.material.SetFloat("_FillAmount", rotationFromMouse.y * 0.5f);
                 if (quantized.x != 0 || quantized.y != 0)
                 {
-                    Quaternion t = Quaternion.Euler(Quaternion.Inverse(rotationReference) * e * new Vector3(quantized.y * 90, quantized.x * 90, 0));
+                    Quaternion rotationStep = Quaternion.Euler(Quaternion.Inverse(rotationReference) * snappedRotation * new Vector3(quantized.y * 90, quantized.x * 90, 0));
 
                     previousManualRotation = Quaternion.Euler(manualRotation.eulerAngles);
-                    manualRotation = previousManualRotation * ((Quaternion.Inverse(previousManualRotation) * t * previousManualRotation));
+                    manualRotation = previousManualRotation * ((Quaternion.Inverse(previousManualRotation) * rotationStep * previousManualRotation));
 
                     if (quantized.x != 0)
                     {
@@ -581,9 +581,9 @@ public class AirshipPart : MonoBehaviour, ICollectable, IInteractInfo, IAirshipP
             targetedObject = hit.collider.transform;
             targetedObjectHit = hit;
 
-            if (targetedObject.TryGetComponent<AirshipPart>(out var hitTile))
+            if (targetedObject.TryGetComponent<AirshipPart>(out var hitPart))
             {
-                targetedAirshipPart = hitTile;
+                targetedAirshipPart = hitPart;
             }
             else
             {

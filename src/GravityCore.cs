@@ -36,7 +36,7 @@ public class GravityCore : AirshipPart {
 
 		if (AirshipGroup) {
 			for (int i = 0; i < AirshipGroup.parts.Count; i++) {
-				if (AirshipGroup.parts[i] is GravityCore gravityCore) {
+				if (AirshipGroup.parts[i] is GravityCore) {
 					return;
 				}
 			}

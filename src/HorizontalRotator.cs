@@ -85,10 +85,10 @@ public class HorizontalRotator : AirshipPart, IInteractable {
 				time = 1f;
 			}
 
-			float delta = EaseFunctions.EaseOutQuintic(time);
-			part.transform.localPosition = Vector3.LerpUnclamped(startPosition, targetPosition, delta);
-			part.transform.localScale = Vector3.one * Mathf.LerpUnclamped(startScale, 1, delta);
-			part.transform.localRotation = Quaternion.LerpUnclamped(startRotation, targetRotation, delta);
+			float easedTime = EaseFunctions.EaseOutQuintic(time);
+			part.transform.localPosition = Vector3.LerpUnclamped(startPosition, targetPosition, easedTime);
+			part.transform.localScale = Vector3.one * Mathf.LerpUnclamped(startScale, 1, easedTime);
+			part.transform.localRotation = Quaternion.LerpUnclamped(startRotation, targetRotation, easedTime);
 			yield return null;
 		}
 
@@ -118,10 +118,10 @@ public class HorizontalRotator : AirshipPart, IInteractable {
 				time = 1f;
 			}
 
-			float delta = EaseFunctions.EaseOutQuintic(time);
-			part.transform.localPosition = Vector3.LerpUnclamped(startPosition, targetPosition, delta);
-			part.transform.localScale = Vector3.one * Mathf.LerpUnclamped(startScale, 1, delta);
-			part.transform.localRotation = Quaternion.LerpUnclamped(startRotation, targetRotation, delta);
+			float easedTime = EaseFunctions.EaseOutQuintic(time);
+			part.transform.localPosition = Vector3.LerpUnclamped(startPosition, targetPosition, easedTime);
+			part.transform.localScale = Vector3.one * Mathf.LerpUnclamped(startScale, 1, easedTime);
+			part.transform.localRotation = Quaternion.LerpUnclamped(startRotation, targetRotation, easedTime);
 			yield return null;
 		}
 

@@ -45,28 +45,28 @@ public class RotateCollectable : MonoBehaviour
 
         rotationFromMouse += mouseDelta;
 
-        Vector2Int newRotation = new Vector2Int((rotationFromMouse.x < 0) ? Mathf.CeilToInt(rotationFromMouse.x) : Mathf.FloorToInt(rotationFromMouse.x),
+        Vector2Int quantized = new Vector2Int((rotationFromMouse.x < 0) ? Mathf.CeilToInt(rotationFromMouse.x) : Mathf.FloorToInt(rotationFromMouse.x),
             (rotationFromMouse.y < 0) ? Mathf.CeilToInt(rotationFromMouse.y) : Mathf.FloorToInt(rotationFromMouse.y));
 
-        newRotation.x = Mathf.Clamp(newRotation.x, -1, 1);
-        newRotation.y = Mathf.Clamp(newRotation.y, -1, 1);
+        quantized.x = Mathf.Clamp(quantized.x, -1, 1);
+        quantized.y = Mathf.Clamp(quantized.y, -1, 1);
 
-        if(newRotation.x != 0 || newRotation.y != 0)
+        if(quantized.x != 0 || quantized.y != 0)
         {
             previousTargetRotation = Quaternion.Euler(targetRotation.eulerAngles);
 
             targetRotation = previousTargetRotation * (Quaternion.Inverse(previousTargetRotation) *
-                Quaternion.Euler(newRotation.y * 90f, newRotation.x * 90f, 0f) * previousTargetRotation);
+                Quaternion.Euler(quantized.y * 90f, quantized.x * 90f, 0f) * previousTargetRotation);
 
-            if (newRotation.x != 0)
+            if (quantized.x != 0)
             {
-                newRotation.x = 0;
+                quantized.x = 0;
                 rotationFromMouse.x = 0;
             }
 
-            if (newRotation.y != 0)
+            if (quantized.y != 0)
             {
-                newRotation.y = 0;
+                quantized.y = 0;
                 rotationFromMouse.y = 0;
             }
         }

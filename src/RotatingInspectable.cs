@@ -3,8 +3,8 @@
  * it. BeginInteract stores the player and sets the inspecting flag. While the flag is set, Update
  * calls RotateGun each frame: it builds yaw and pitch offsets, points the camera focus at once,
  * and eases the two rotator transforms after it so the mount trails the view. ResetRotation later
- * eases the mount back to its stored default. It also stops any reset that is still running when a
- * new inspection begins.
+ * eases the mount back to its stored default. BeginInteract also stops any reset that is still running
+ * when a new inspection begins.
  */
 using System.Collections;
 using System.Collections.Generic;
