@@ -262,7 +262,7 @@ public class MenuController : MonoBehaviour
         print(0);
     }
 
-    public void RebindTest1(RebindActionUI rebindActionUI, string str1, string str2, string str3)
+    public void RebindTest1(RebindActionUI rebindActionUI, string displayString, string deviceLayoutName, string controlPath)
     {
         if (inputManager)
         {

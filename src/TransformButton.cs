@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 [AddComponentMenu("UI/Custom/Transform Button", 0)]
 /// <summary>
-/// A modified Button UI component that applies animations to RectTransform.Sizdelta of the attached RectTransform.
+/// A modified Button UI component that applies animations to RectTransform.sizeDelta of the attached RectTransform.
 /// </summary>
 public class TransformButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler
 {
@@ -183,10 +183,10 @@ public class TransformButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
                 otherEventTrigger.triggers.Add(down);
 
                 // Pointer Up Event
-                EventTrigger.Entry Up = new EventTrigger.Entry();
-                Up.eventID = EventTriggerType.PointerUp;
-                Up.callback.AddListener((eventData) => { ClickUp(); });
-                otherEventTrigger.triggers.Add(Up);
+                EventTrigger.Entry up = new EventTrigger.Entry();
+                up.eventID = EventTriggerType.PointerUp;
+                up.callback.AddListener((eventData) => { ClickUp(); });
+                otherEventTrigger.triggers.Add(up);
             }
         }
         if (mode == Mode.RectSize)
@@ -684,19 +684,19 @@ public class TransformButton : MonoBehaviour, IPointerEnterHandler, IPointerExit
             normalAnimationTime = 0;
         }
     }
-    public void SetEaseModeNormal(EaseFunctions.EaseMode mode)
+    public void SetEaseModeNormal(EaseFunctions.EaseMode easeMode)
     {
-        normalEaseMode = mode;
+        normalEaseMode = easeMode;
         EvaluateNormal = normalEaseMode == EaseFunctions.EaseMode.AnimationCurve ? new EaseFunctions.EvaluateMode(normalCurve.Evaluate) : EaseFunctions.SetEaseMode(normalEaseMode);
     }
-    public void SetEaseModeHover(EaseFunctions.EaseMode mode)
+    public void SetEaseModeHover(EaseFunctions.EaseMode easeMode)
     {
-        hoverEaseMode = mode;
+        hoverEaseMode = easeMode;
         EvaluateHover = hoverEaseMode == EaseFunctions.EaseMode.AnimationCurve ? new EaseFunctions.EvaluateMode(hoverCurve.Evaluate) : EaseFunctions.SetEaseMode(hoverEaseMode);
     }
-    public void SetEaseModeClick(EaseFunctions.EaseMode mode)
+    public void SetEaseModeClick(EaseFunctions.EaseMode easeMode)
     {
-        clickEaseMode = mode;
+        clickEaseMode = easeMode;
         EvaluateClick = clickEaseMode == EaseFunctions.EaseMode.AnimationCurve ? new EaseFunctions.EvaluateMode(clickCurve.Evaluate) : EaseFunctions.SetEaseMode(clickEaseMode);
     }
     #endregion

@@ -73,18 +73,18 @@ public class TransformButtonSelectionGroup : MonoBehaviour
         }
         for (int i = 0; i < buttons.Length; i++)
         {
-            int x = i;
+            int buttonIndex = i;
             if (triggerEvent == TriggerEvent.Hover)
             {
-                buttons[x].OnHoverEnter.AddListener(() => { GetSelectedButton(x); });
+                buttons[buttonIndex].OnHoverEnter.AddListener(() => { GetSelectedButton(buttonIndex); });
             }
             else if (triggerEvent == TriggerEvent.ClickDown)
             {
-                buttons[x].OnClickDown.AddListener(() => { GetSelectedButton(x); });
+                buttons[buttonIndex].OnClickDown.AddListener(() => { GetSelectedButton(buttonIndex); });
             }
             else if (triggerEvent == TriggerEvent.ClickUp)
             {
-                buttons[x].OnClickUp.AddListener(() => { GetSelectedButton(x); });
+                buttons[buttonIndex].OnClickUp.AddListener(() => { GetSelectedButton(buttonIndex); });
             }
         }
     }
