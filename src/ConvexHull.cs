@@ -111,9 +111,9 @@ public static class ConvexHull
             
             // Indices are found again by exact Vector3 match, and each ToArray call copies the
             // whole vertex list.
-            triangles.Add(GetVerticeIndex(vertex0, vertices.ToArray()));
-            triangles.Add(GetVerticeIndex(vertex1, vertices.ToArray()));
-            triangles.Add(GetVerticeIndex(vertex2, vertices.ToArray()));
+            triangles.Add(GetVertexIndex(vertex0, vertices.ToArray()));
+            triangles.Add(GetVertexIndex(vertex1, vertices.ToArray()));
+            triangles.Add(GetVertexIndex(vertex2, vertices.ToArray()));
         }
 
         mesh.vertices = vertices.ToArray();
@@ -127,7 +127,7 @@ public static class ConvexHull
     /// <summary>
     /// Returns the first index whose vector exactly equals v, or 0 when none matches.
     /// </summary>
-    static int GetVerticeIndex(Vector3 v, Vector3[] vertices)
+    static int GetVertexIndex(Vector3 v, Vector3[] vertices)
     {
         int index = 0;
 

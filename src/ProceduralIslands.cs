@@ -80,8 +80,7 @@ public class ProceduralIslands : MonoBehaviour
     {
         if (islandGenerationQueue.Count > 0)
         {
-            var island = islandGenerationQueue.Dequeue();
-            InstantiateIsland(island);
+            InstantiateIsland(islandGenerationQueue.Dequeue());
         }
         UpdateChunks(true);
     }
@@ -114,14 +113,14 @@ public class ProceduralIslands : MonoBehaviour
             }
             activatedChunks.Add(coordinate);
         }
-        bool islandUnloaded = false;
+        bool unloadInactiveChunks = false;
         // activate chunks around each player
         for (int i = 0; i < players.Length; i++)
         {
             // a player standing still keeps the chunks around them active
             if (!checkPlayerPos || Vector3.Distance(players[i].localPosition, prevPlayerPosition[i]) != 0)
             {
-                islandUnloaded = true;
+                unloadInactiveChunks = true;
             }
             Vector2Int playerChunk = new(Mathf.FloorToInt(players[i].localPosition.x / chunkSize), Mathf.FloorToInt(players[i].localPosition.z / chunkSize));
             Vector2Int coordinate = playerChunk;
@@ -154,7 +153,7 @@ public class ProceduralIslands : MonoBehaviour
             }
             prevPlayerPosition[i] = players[i].localPosition;
         }
-        if (islandUnloaded)
+        if (unloadInactiveChunks)
         {
             for (int i = 0; i < activeChunks.Count; i++)
             {
@@ -286,12 +285,12 @@ public class ProceduralIslands : MonoBehaviour
                     randColor.r + ((Random.value * 2) - 1) * foliageColorJitter,
                     randColor.g + ((Random.value * 2) - 1) * foliageColorJitter,
                     randColor.b + ((Random.value * 2) - 1) * foliageColorJitter
-                ), (Color)island.topMeshData.colors[spawnVertexIndex], foliageVertexColorWeighting);
+                ), island.topMeshData.colors[spawnVertexIndex], foliageVertexColorWeighting);
                 Color woodColor = Color.Lerp(woodBaseColor, Color.Lerp(new Color(
                     randColor.r + ((Random.value * 2) - 1) * woodColorJitter,
                     randColor.g + ((Random.value * 2) - 1) * woodColorJitter,
                     randColor.b + ((Random.value * 2) - 1) * woodColorJitter
-                ), (Color)island.topMeshData.colors[spawnVertexIndex], woodVertexColorWeighting), woodBaseColorWeight);
+                ), island.topMeshData.colors[spawnVertexIndex], woodVertexColorWeighting), woodBaseColorWeight);
 
                 // modify wood color for mesh element 1
                 spawnedObject.GetComponent<Renderer>().material.color = woodColor;
@@ -304,16 +303,16 @@ public class ProceduralIslands : MonoBehaviour
             }
         }
         {
-            float weightLeft = 0;
+            float weightUsed = 0;
             for (int i = 0; i < subtypes; i++)
             {
                 // weight dictates the percentage of total abundance to spawn this type of instance, if total weight is 1 we should run out of vertices to generate on
                 weight = objectWeightingCurve.Evaluate(Random.value);
-                if (weightLeft + weight > 1)
+                if (weightUsed + weight > 1)
                 {
-                    weight = 1 - weightLeft;
+                    weight = 1 - weightUsed;
                 }
-                weightLeft += weight;
+                weightUsed += weight;
                 SpawnObject();
             }
         }

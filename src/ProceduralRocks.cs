@@ -39,7 +39,7 @@ public class ProceduralRocks : MonoBehaviour
 
     private IEnumerator GenerateRocksOnIslandOverTime(Island island)
     {
-        float rockChance = 1 - islandRockDensity;
+        float rockThreshold = 1 - islandRockDensity;
 
         System.Random random = new System.Random(island.settings.seed - 1);
 
@@ -51,10 +51,10 @@ public class ProceduralRocks : MonoBehaviour
 
         for(int i = 0; i < island.topMeshData.triangles.Length; i += 3)
         {
-            if((float)random.NextDouble() > rockChance)
+            if((float)random.NextDouble() > rockThreshold)
             {
-                Vector3 centerTriangle = (island.topMeshData.vertices[i] + island.topMeshData.vertices[i + 1] + island.topMeshData.vertices[i + 2]) / 3;
-                centerTriangle.y -= 0.5f;
+                Vector3 triangleCenter = (island.topMeshData.vertices[i] + island.topMeshData.vertices[i + 1] + island.topMeshData.vertices[i + 2]) / 3;
+                triangleCenter.y -= 0.5f;
                 Vector3 normal =
                     Vector3.Cross(island.topMeshData.vertices[i + 1] - island.topMeshData.vertices[i],
                    island.topMeshData.vertices[i + 2] - island.topMeshData.vertices[i]);
@@ -74,7 +74,7 @@ public class ProceduralRocks : MonoBehaviour
                 MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
                 meshRenderer.material = rockMaterial;
                 meshRenderer.material.color = Color.Lerp(new Color(averageIslandColor.r + (UnityEngine.Random.value * 2 - 1) * colorJitter,
-                    averageIslandColor.g + (UnityEngine.Random.value * 2 - 1) * colorJitter, averageIslandColor.b + (UnityEngine.Random.value * 2 - 1) * colorJitter), (Color)island.topMeshData.colors[i], islandColorWeight);
+                    averageIslandColor.g + (UnityEngine.Random.value * 2 - 1) * colorJitter, averageIslandColor.b + (UnityEngine.Random.value * 2 - 1) * colorJitter), island.topMeshData.colors[i], islandColorWeight);
 
                 MeshCollider meshCollider = gameObject.AddComponent<MeshCollider>();
                 meshCollider.convex = true;
@@ -82,9 +82,9 @@ public class ProceduralRocks : MonoBehaviour
                 Transform transform = gameObject.transform;
                 transform.parent = island.topGameObject.transform;
 
-                centerTriangle.y += rockMesh.bounds.extents.y * 0.5f;
+                triangleCenter.y += rockMesh.bounds.extents.y * 0.5f;
 
-                transform.localPosition = centerTriangle;
+                transform.localPosition = triangleCenter;
                 transform.rotation = Quaternion.FromToRotation(Vector3.up, normal * 0.5f);
 
                 yield return null;

@@ -138,10 +138,10 @@ public class RockFieldGenerator : MonoBehaviour
         int iterations = (int)(density * rockField.size.magnitude);
         for(int i = 0; i < iterations; i++)
         {
-            float range = UnityEngine.Random.value * 3.1415927f * 2;
+            float angle = UnityEngine.Random.value * Mathf.PI * 2;
 
-            Vector3 position = new Vector3(UnityEngine.Random.value * (rockField.size.x * 2 - 1) * Mathf.Cos(range),
-                UnityEngine.Random.Range(-rockField.size.y, rockField.size.y), UnityEngine.Random.value * (rockField.size.z * 2f - 1) * Mathf.Sin(range));
+            Vector3 position = new Vector3(UnityEngine.Random.value * (rockField.size.x * 2 - 1) * Mathf.Cos(angle),
+                UnityEngine.Random.Range(-rockField.size.y, rockField.size.y), UnityEngine.Random.value * (rockField.size.z * 2f - 1) * Mathf.Sin(angle));
 
             GameObject gameObject = new GameObject();
             rockField.rocks.Add(gameObject);

@@ -87,17 +87,16 @@ public static class RockGenerator
 
         var voronoiMesh = VoronoiMesh.Create<Vertex3, Cell3>(voronoiPoints);
 
-        var points2 = new List<Vector3>();
+        var voronoiVertices = new List<Vector3>();
 
         foreach(var edge in voronoiMesh.Edges)
         {
-            var center = edge.Source.Center;
-            points2.Add(center);
+            voronoiVertices.Add(edge.Source.Center);
         }
 
-        points2 = points2.Distinct().ToList();
+        voronoiVertices = voronoiVertices.Distinct().ToList();
 
-        return ConvexHull.GenerateMesh(points2.ToArray());
+        return ConvexHull.GenerateMesh(voronoiVertices.ToArray());
     }
 
     /// <summary>

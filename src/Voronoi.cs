@@ -28,8 +28,7 @@ public static class Voronoi
 
         foreach(var edge in mesh.Edges)
         {
-            Vector3 source = edge.Source.Center;
-            voronoiVertices.Add(source);
+            voronoiVertices.Add(edge.Source.Center);
         }
         // Distinct uses Vector3 equality, dropping centers that several edges share.
         voronoiVertices = voronoiVertices.Distinct().ToList();       
