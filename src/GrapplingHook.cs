@@ -93,11 +93,11 @@ public class GrapplingHook : MonoBehaviour
         }
         Vector3 playerFuturePos = transform.localPosition + (playerMovement.Rigidbody.velocity * Time.fixedDeltaTime);
         Vector3 hookPos = HookPosition;
-        float distToRope = Vector3.Distance(playerFuturePos, hookPos);
-        if (distToRope > ropeLength)
+        float distToHook = Vector3.Distance(playerFuturePos, hookPos);
+        if (distToHook > ropeLength)
         {
             Vector3 playerForce = (playerFuturePos - hookPos).normalized * ropeLength + hookPos - transform.localPosition - (playerMovement.Rigidbody.velocity * Time.fixedDeltaTime);
-            float elasticityStrength = (distToRope - ropeLength) * elasticity;
+            float elasticityStrength = (distToHook - ropeLength) * elasticity;
             if (elasticityStrength > 1)
             {
                 elasticityStrength = 1;
@@ -123,9 +123,9 @@ public class GrapplingHook : MonoBehaviour
     {
         if (enabled && !playerMovement.Grounded && boostCooldownCounter <= 0)
         {
-            Vector3 boostForce = playerInteract.playerLook.transform.forward * this.boostForce;
-            boostForce.y = boostUpForce;
-            playerMovement.Rigidbody.AddForce(boostForce, ForceMode.Impulse);
+            Vector3 boost = playerInteract.playerLook.transform.forward * boostForce;
+            boost.y = boostUpForce;
+            playerMovement.Rigidbody.AddForce(boost, ForceMode.Impulse);
             boostCooldownCounter = boostCooldownTime;
         }
     }

@@ -102,9 +102,9 @@ public class Harpoon : MonoBehaviour, IInteractable, IInteractInfo {
 	}
 
 	void LateUpdate() {
-		float delta = (Time.time - Time.fixedTime) / Time.fixedDeltaTime;
-		rope.startPosition = Vector3.Lerp(rope.startPosition, StartPosition, delta);
-		rope.endPosition = Vector3.Lerp(rope.endPosition, EndPosition, delta);
+		float interpolation = (Time.time - Time.fixedTime) / Time.fixedDeltaTime;
+		rope.startPosition = Vector3.Lerp(rope.startPosition, StartPosition, interpolation);
+		rope.endPosition = Vector3.Lerp(rope.endPosition, EndPosition, interpolation);
 		rope.DrawRope();
 	}
 
@@ -138,13 +138,13 @@ public class Harpoon : MonoBehaviour, IInteractable, IInteractInfo {
 			distanceText.text = "Distance: " + Mathf.RoundToInt(distance) + "m";
 		} else {
 			Vector3 deltaPosition = rigidbody.velocity * Time.fixedDeltaTime;
-			Vector3 spearFront = StartPosition;
+			Vector3 ropeStart = StartPosition;
 			Vector3 spearBack = EndPosition;
 			Vector3 deltaBack = spearBack + deltaPosition;
-			float distance = Vector3.Distance(deltaBack, spearFront);
+			float distance = Vector3.Distance(deltaBack, ropeStart);
 
 			if (distance > rope.maxLength) {
-				Vector3 distanceForce = (deltaBack - spearFront).normalized * rope.maxLength + spearFront - spearBack - deltaPosition;
+				Vector3 distanceForce = (deltaBack - ropeStart).normalized * rope.maxLength + ropeStart - spearBack - deltaPosition;
 				float forceMultiplier = (distance - rope.maxLength) * elasticity;
 				
 				if (forceMultiplier > 1) {

@@ -78,10 +78,10 @@ public class HarpoonGun : RotatingInspectable, IInspectable {
 			if (harpoonFired) {
 				// Retracting/Extending spear length
 				if (focusedPlayerInteract.input.SecondaryAction) {
-					Vector3 distanceBetweenSpears = harpoon.StartPosition - harpoon.EndPosition;
+					Vector3 spearToGun = harpoon.StartPosition - harpoon.EndPosition;
 
 					if (!harpoon.attached) {
-						harpoon.rigidbody.AddForceAtPosition(distanceBetweenSpears.normalized * retractForce, FloatingWorldOrigin.origin.position + harpoon.EndPosition);
+						harpoon.rigidbody.AddForceAtPosition(spearToGun.normalized * retractForce, FloatingWorldOrigin.origin.position + harpoon.EndPosition);
 					} else {
 						if (retracting) {
 							harpoon.length -= retractSpeed * Time.fixedDeltaTime;
@@ -98,7 +98,7 @@ public class HarpoonGun : RotatingInspectable, IInspectable {
 					}
 
 					// Stopping spear from firing and resetting its position
-					if (!harpoon.attached && distanceBetweenSpears.magnitude < reloadRadius) {
+					if (!harpoon.attached && spearToGun.magnitude < reloadRadius) {
 						RetrieveGrapple();
 					}
 				}

@@ -315,18 +315,18 @@ public class PlayerInteract : NetworkBehaviour
 			currentCollectable.Collect(this.transform, this);
 
 			//if collectable is also interactable, show info on interactable while aiming with collectable
-			if (collectable is IInteractInfo interactable)
+			if (collectable is IInteractInfo interactInfo)
 			{
 				interactInfoActive = true;
 
 				interactionTitleBKG.gameObject.SetActive(true);
 				interactionDetailBKG.gameObject.SetActive(true);
 
-				interactionTextLeft.text = interactable.GetTextLeft();
-				interactionTextRight.text = interactable.GetTextRight();
+				interactionTextLeft.text = interactInfo.GetTextLeft();
+				interactionTextRight.text = interactInfo.GetTextRight();
 
 				//text box height increases slightly for every additional line
-				interactInfoHeight = 90 + (interactable.GetTextLines() - 1) * 65;
+				interactInfoHeight = 90 + (interactInfo.GetTextLines() - 1) * 65;
 			}
 		}
 	}
@@ -396,9 +396,9 @@ public class PlayerInteract : NetworkBehaviour
 	{
 		if (isLocalPlayer)
 		{
-			//when the player is standing on the ground, there is slight coming from player moving in a FUN
-			//this affects the accuracy of raycasting as we are checking over two different frames due to input updating per frame while moving updating per FUN
-			//so, we can take the change in player position over the last FUN and use that to offset the raycast position
+			//when the player is standing on the ground, there is slight coming from player moving in a FixedUpdate
+			//this affects the accuracy of raycasting as we are checking over two different frames due to input updating per frame while moving updating per FixedUpdate
+			//so, we can take the change in player position over the last FixedUpdate and use that to offset the raycast position
 
 			playerVelocity = playerMovement.transform.localPosition - previousPlayerPosition;
 			previousPlayerPosition = playerMovement.transform.localPosition;

@@ -246,9 +246,7 @@ public class PlayerLook : MonoBehaviour
                 time = 1f;
             }
 
-            float t = returnToFollowCurve.Evaluate(time);
-
-            followInterpolation = t;
+            followInterpolation = returnToFollowCurve.Evaluate(time);
 
             yield return null;
         }

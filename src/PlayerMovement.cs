@@ -3,7 +3,7 @@
  * Grounded and record the body standing underneath, then works out the velocity that body passes
  * on, then turns input into a clamped velocity change. Update turns the body toward targetRotation
  * separately and adds the supporting body's yaw so the player spins with it. Jump is attached to
- * the input manager's JumpPressed event in OnStartLocalPlayer, and every method returns early on instances that
+ * the input manager's JumpPressed event in OnStartLocalPlayer, and each Unity callback returns early on instances that
  * are not the local player. Any interaction lock request reported by PlayerInteract zeroes
  * movement input and blocks jumping.
  */
@@ -196,9 +196,9 @@ public class PlayerMovement : NetworkBehaviour {
       // change of 135, which the clamp below cuts to the per-step limit.
       var moveVelocity = (transform.forward * y + transform.right * x).normalized * speed - currentVelocity;
 
-      var moveSpeed = Grounded ? maxGroundVelocityChange : maxAirVelocityChange;
-      moveVelocity.x = Mathf.Clamp(moveVelocity.x, -moveSpeed, moveSpeed);
-      moveVelocity.z = Mathf.Clamp(moveVelocity.z, -moveSpeed, moveSpeed);
+      var maxVelocityChange = Grounded ? maxGroundVelocityChange : maxAirVelocityChange;
+      moveVelocity.x = Mathf.Clamp(moveVelocity.x, -maxVelocityChange, maxVelocityChange);
+      moveVelocity.z = Mathf.Clamp(moveVelocity.z, -maxVelocityChange, maxVelocityChange);
 
       // Vertical change is zeroed so gravity and jumps are left alone.
       moveVelocity.y = 0;

@@ -47,13 +47,13 @@ public class RideableRope : MonoBehaviour, IInspectable, IInteractInfo {
 		for (int i = 0; i < colliders.Length; i++) {
 			transform.rotation = Quaternion.LookRotation(rope.endPosition - rope.startPosition);
 			colliders[i].center = transform.InverseTransformPoint((FloatingWorldOrigin.origin.position + rope.ropeSegments[i].posNow + FloatingWorldOrigin.origin.position + rope.ropeSegments[i + 1].posNow) / 2);
-			float height = Vector3.Distance(rope.ropeSegments[i + 1].posNow, rope.ropeSegments[i].posNow) * lengthMultiplier;
+			float segmentLength = Vector3.Distance(rope.ropeSegments[i + 1].posNow, rope.ropeSegments[i].posNow) * lengthMultiplier;
 			
-			if (height < 0) {
-				height = -height;
+			if (segmentLength < 0) {
+				segmentLength = -segmentLength;
 			}
 
-			colliders[i].size = new Vector3(width, width, height);
+			colliders[i].size = new Vector3(width, width, segmentLength);
 		}
 
 		if (attached) {
