@@ -117,7 +117,7 @@ public class ProceduralIslands : MonoBehaviour
         // activate chunks around each player
         for (int i = 0; i < players.Length; i++)
         {
-            // a player standing still keeps the chunks around them active
+            // only a player who moved calls for the unload pass; a player standing still keeps their chunks active all the same
             if (!checkPlayerPos || Vector3.Distance(players[i].localPosition, prevPlayerPosition[i]) != 0)
             {
                 unloadInactiveChunks = true;
